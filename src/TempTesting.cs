@@ -1,0 +1,48 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Scene test harness that drives two plants against a fixed list of undead every frame once
+/// configs are loaded.
+/// </summary>
+public class TempTesting : MonoBehaviour
+{
+    public Plant testPlant;
+    public Plant testPlant2;
+
+    public List<Undead> testUndead;
+
+    bool canUpdate = false;
+
+    private void Start()
+    {
+        // load all configs
+        Singleton<AvConfigManager>.Instance.LoadAll();
+
+        StartCoroutine(AttackEvery2Sec());
+    }
+
+    IEnumerator AttackEvery2Sec()
+    {
+        // Plants are initialised one second after start, and Update does nothing until canUpdate
+        // is set.
+        yield return new WaitForSeconds(1);
+
+        // A null controller is passed, so plant code reached from here must cope without one.
+        testPlant.Init(null, AvConfigManager.configPlants.GetItem(0), CharObjectType.Plant);
+        testPlant2.Init(null, AvConfigManager.configPlants.GetItem(6), CharObjectType.Plant);
+        canUpdate = true;
+    }
+
+    private void Update()
+    {
+        if (!canUpdate) return;
+
+        testPlant.Normal_Attack(testUndead);
+        testPlant.Skill(testUndead);
+
+        testPlant2.Normal_Attack(testUndead);
+        testPlant2.Skill(testUndead);
+    }
+}
