@@ -70,7 +70,7 @@ public class BaseEffectHandler : MonoBehaviour
         }
     }
 
-    public virtual void PlayAttackFX(GameObject target, float delayTime = 0)
+    public virtual void PlayAttackFX(GameObject target = null, float delayTime = 0)
     {
         if (null != normalAttackEffect)
         {

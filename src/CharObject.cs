@@ -142,7 +142,6 @@ public class CharObject : MonoBehaviour
         charObjectType = type;
         buffList = new List<EffectData>();
         debuffList = new List<EffectData>();
-        Aura();
     }
 
     /// <summary>

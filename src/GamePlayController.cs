@@ -217,7 +217,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         }
         else if (inputData.StartPosList.Count > 1)
         {
-            result = undeadLayout.slots[inputData.StartPosList[UnityEngine.Random.Range(0, inputData.StartPosList.Count - 1)]].position;
+            result = undeadLayout.slots[inputData.StartPosList[UnityEngine.Random.Range(0, inputData.StartPosList.Count)]].position;
         }
 
         // Jitters x by up to ±1 so that undead sharing one start slot do not overlap exactly.

@@ -42,8 +42,7 @@ public class MotherTree : CharObject
 
     public override void Init(GamePlayController control, object data, CharObjectType type)
     {
-        // base.Init calls Aura before mData and gameControl are set below, so Aura's null check
-        // skips it during Init.
+        // Aura runs at the end, once mData and gameControl are set.
         base.Init(control, data, type);
         if (data == null)//bỏ qua nếu là placeholder slot
         {
@@ -64,6 +63,7 @@ public class MotherTree : CharObject
         Dame = mData.Dame;
         Defense = mData.DEF;
         CountDown = CountDownReset;
+        Aura();
     }
 
     protected override void Aura()

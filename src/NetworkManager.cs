@@ -9,7 +9,7 @@ public class NetworkManager : SingletonMonoAwake<NetworkManager>
     /// <summary>
     /// Paths from HttpConstant are appended directly to this, so it must end with '/'.
     /// </summary>
-    private string baseUri = "http://203.0.113.10:2022/";
+    [SerializeField] private string baseUri = "http://127.0.0.1:2022/";
     public override void OnAwake()
     {
         base.OnAwake();

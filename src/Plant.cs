@@ -189,7 +189,7 @@ public class Plant : CharObject
         {
             txtLv.gameObject.SetActive(false);
         }
-
+        Aura();
     }
     protected override void Aura()
     {
