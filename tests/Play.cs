@@ -1,0 +1,40 @@
+using System.IO;
+using MEC;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Play
+{
+    public static string SaveDir;
+
+    public static void Start(string scene, int seed = 1)
+    {
+        Timing.KillCoroutines();
+        Host.Reset();
+        Random.InitState(seed);
+        SaveDir = Path.Combine(Path.GetTempPath(), "lanegarden-test-" + Path.GetRandomFileName());
+        Directory.CreateDirectory(SaveDir);
+        Application.persistentDataPath = SaveDir;
+        Scenes.Setup();
+        SceneManager.LoadScene(scene);
+        Host.RunFrame(Commands.Step);
+    }
+
+    public static string Run(params string[] lines)
+    {
+        var output = new StringWriter();
+        foreach (string line in lines)
+        {
+            Commands.Run(line, output);
+        }
+        return output.ToString();
+    }
+
+    public static T Find<T>() where T : Object
+    {
+        return Object.FindObjectOfType<T>();
+    }
+}
