@@ -19,7 +19,7 @@ public class Singleton<T> where T : new()
 
 public class SingletonMono<T> : MonoBehaviour where T : MonoBehaviour
 {
-    private static T instance;
+    protected static T instance;
 
     public static T Instance
     {
@@ -38,26 +38,8 @@ public class SingletonMono<T> : MonoBehaviour where T : MonoBehaviour
     }
 }
 
-public class SingletonMonoAwake<T> : MonoBehaviour where T : MonoBehaviour
+public class SingletonMonoAwake<T> : SingletonMono<T> where T : MonoBehaviour
 {
-    private static T instance;
-
-    public static T Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = FindObjectOfType<T>();
-                if (instance == null)
-                {
-                    instance = new GameObject(typeof(T).Name).AddComponent<T>();
-                }
-            }
-            return instance;
-        }
-    }
-
     public static bool IsInstanceValid()
     {
         return instance != null;
