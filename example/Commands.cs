@@ -95,18 +95,23 @@ public static class Commands
             return;
         }
         EventSystem.current.pointerOverUI = true;
-        foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.gameObject == go))
+        Action deliver = () =>
         {
-            if (click && c is IPointerClickHandler clickHandler)
+            foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.gameObject == go))
             {
-                clickHandler.OnPointerClick(new PointerEventData(EventSystem.current));
+                if (click && c is IPointerClickHandler clickHandler)
+                {
+                    clickHandler.OnPointerClick(new PointerEventData(EventSystem.current));
+                }
+                else if (!click && c is IPointerDownHandler downHandler)
+                {
+                    downHandler.OnPointerDown(new PointerEventData(EventSystem.current));
+                }
             }
-            else if (!click && c is IPointerDownHandler downHandler)
-            {
-                downHandler.OnPointerDown(new PointerEventData(EventSystem.current));
-            }
-        }
+        };
+        Host.Tick += deliver;
         Host.RunFrame(Step);
+        Host.Tick -= deliver;
         EventSystem.current.pointerOverUI = false;
     }
 

@@ -4,6 +4,14 @@ public class MenuScreen : MonoBehaviour
 {
     [SerializeField] private PlantPanelInfo info;
 
+    private void Awake()
+    {
+        if (!AvConfigManager.IsInit)
+        {
+            Singleton<AvConfigManager>.Instance.LoadAll();
+        }
+    }
+
     public void OnbtnInforClicked(int plantID)
     {
         info.gameObject.SetActive(true);
