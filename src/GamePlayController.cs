@@ -374,7 +374,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                         break;
                 }
                 // Re-runs Init so that the changed stats and the new start position take effect.
-                currentActiveUndeads[i].Init(this, currentActiveUndeads[i].UndeadData, uStartPosInitData, CharObjectType.Undead);
+                currentActiveUndeads[i].Init(this, currentActiveUndeads[i].UndeadData, AvConfigManager.configUndeadsPosition.GetItem(currentActiveUndeads[i].GetID), CharObjectType.Undead);
             }
         }
 
@@ -417,6 +417,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
             foreach (var item in dicPlants)
             {
+                dicSlots[item.Key] = false;
                 if (item.Value != null)
                 {
                     // Plants are released from last wave's lock before new tiles are locked below.
