@@ -1,34 +1,15 @@
-using System.Collections.Generic;
-using UnityEngine;
 using Xunit;
 
-public class ExampleTests
+public class ExampleTests : LoggedTest
 {
     [Fact]
     public void EveryScenePlaysTwoSecondsWithoutAnException()
     {
-        var errors = new List<string>();
-        Application.LogCallback log = (condition, stack, type) =>
+        foreach (string scene in new[] { "scene_loading", "scene_home", "scene_inventory_mothertrees", "scene_inventory_plants", "scene_gameplay" })
         {
-            if (type == LogType.Exception)
-            {
-                errors.Add(condition);
-            }
-        };
-        Application.logMessageReceived += log;
-        try
-        {
-            foreach (string scene in new[] { "scene_loading", "scene_home", "scene_inventory_mothertrees", "scene_inventory_plants", "scene_gameplay" })
-            {
-                Play.Start(scene);
-                Play.Run("wait 2");
-            }
+            Play.Start(scene);
+            Play.Run("wait 2");
         }
-        finally
-        {
-            Application.logMessageReceived -= log;
-        }
-        Assert.Empty(errors);
     }
 
     [Fact]

@@ -8,26 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class HomeTests : IDisposable
+public class HomeTests : LoggedTest
 {
-    readonly List<string> log = new List<string>();
-
-    public HomeTests()
-    {
-        Application.logMessageReceived += OnLog;
-    }
-
-    public void Dispose()
-    {
-        Application.logMessageReceived -= OnLog;
-        Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
-    }
-
-    void OnLog(string condition, string stack, LogType type)
-    {
-        log.Add(type + ": " + condition);
-    }
-
     static List<int> Garden()
     {
         return Play.Find<MapManager>().GetMapInfoData.listPlants;

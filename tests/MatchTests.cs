@@ -8,26 +8,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
-public class MatchTests : IDisposable
+public class MatchTests : LoggedTest
 {
-    readonly List<string> log = new List<string>();
-
-    public MatchTests()
-    {
-        Application.logMessageReceived += OnLog;
-    }
-
-    public void Dispose()
-    {
-        Application.logMessageReceived -= OnLog;
-        Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
-    }
-
-    void OnLog(string condition, string stack, LogType type)
-    {
-        log.Add(type + ": " + condition);
-    }
-
     static GamePlayController Gc => GamePlayController.Instance;
 
     static void Start(int seed, params int[] garden)

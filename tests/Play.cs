@@ -1,8 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using MEC;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -36,5 +40,26 @@ static class Play
     public static T Find<T>() where T : Object
     {
         return Object.FindObjectOfType<T>();
+    }
+}
+
+public abstract class LoggedTest : IDisposable
+{
+    protected readonly List<string> log = new List<string>();
+
+    protected LoggedTest()
+    {
+        Application.logMessageReceived += OnLog;
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
+    }
+
+    void OnLog(string condition, string stack, LogType type)
+    {
+        log.Add(type + ": " + condition);
     }
 }
