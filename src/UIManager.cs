@@ -43,14 +43,16 @@ public class UIManager : SingletonMonoAwake<UIManager>
     {
         txtTooltip.text = text;
         txtTooltip.gameObject.SetActive(true);
+        CancelInvoke("HideTooltip");
         if (isAutoHide)
         {
-            UtilFunctions.KillWaiting(txtTooltip.gameObject);
-            UtilFunctions.WaitForSecond(2f, txtTooltip.gameObject, () =>
-            {
-                txtTooltip.gameObject.SetActive(false);
-            });
+            Invoke("HideTooltip", 2f);
         }
+    }
+
+    private void HideTooltip()
+    {
+        txtTooltip.gameObject.SetActive(false);
     }
 
     public bool IsPointerOverUIObject()

@@ -28,16 +28,12 @@ public class MatchTests : LoggedTest
         return Play.Run("screen").Split('\n').Where(l => l.StartsWith(label + ": ")).Select(l => l.Substring(label.Length + 2).TrimEnd('\r')).FirstOrDefault();
     }
 
-    static object Field(object target, string name, object value = null)
+    static object Field(object target, string name)
     {
         FieldInfo field = null;
         for (Type t = target.GetType(); field == null; t = t.BaseType)
         {
             field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        }
-        if (value != null)
-        {
-            field.SetValue(target, value);
         }
         return field.GetValue(target);
     }
@@ -144,7 +140,8 @@ public class MatchTests : LoggedTest
         Play.Run("down " + At(Slot(plant)), "wait 1", "up");
         Assert.Equal(plant.GetName, Read("txtName"));
 
-        Play.Run("wait 10");
+        Play.Run("wait 7", "button GameplayScreen.OnbtnSummonClicked", "wait 3");
+        Assert.Null(Read("txtTooltip"));
         Assert.Equal(1f, skill.fillAmount);
         Play.Run("button GameplayScreen.OnbtnMothreeSkillClicked");
         Assert.Equal(0f, skill.fillAmount);
@@ -218,7 +215,7 @@ public class MatchTests : LoggedTest
 
         Start(1);
         Play.Run("wait 10");
-        Field(GameplayScreen.Instance, "timer", 1f);
+        Scenes.Set(GameplayScreen.Instance, "timer", 1f);
         Play.Run("wait 1");
         Assert.Equal("0:00", Read("txtTimer"));
         Assert.Contains("lblResult: Result\nbtnHome: Home\ntxtWave: 0\ntxtKills: 0\ntxtToken: 0", Play.Run("wait 3.1", "screen"));
@@ -335,7 +332,7 @@ public class MatchTests : LoggedTest
     {
         Start(1, 0, 1, 2);
         Play.Run("button GameplayScreen.OnbtnSummonClicked", "button GameplayScreen.OnbtnSummonClicked", "button GameplayScreen.OnbtnSummonClicked");
-        Field(Gc, "currEnergy", 1000);
+        Scenes.Set(Gc, "currEnergy", 1000);
         var cases = new Dictionary<int[], bool>
         {
             { new[] { 0, 1, 2 }, true }, { new[] { 2, 3, 4 }, false }, { new[] { 1, 5, 6 }, true },
@@ -383,7 +380,7 @@ public class MatchTests : LoggedTest
     {
         Start(1);
         Play.Run("button GameplayScreen.OnbtnSummonClicked");
-        Field(Gc, "currEnergy", 100);
+        Scenes.Set(Gc, "currEnergy", 100);
         Random.InitState(2);
         Gc.LockTiles(100);
         int locked = Enumerable.Range(0, 8).First(i => Scenes.PlantSlots.preLocksRenderers[i].activeSelf && Gc.DicPlants[i] == null);
@@ -435,7 +432,7 @@ public class MatchTests : LoggedTest
         }
         var locked = Plants().First(p => p.CurrentStatus == ECharStatus.Lock);
         var idle = Plants().First(p => p.CurrentStatus != ECharStatus.Lock);
-        Field(Gc, "currEnergy", 4);
+        Scenes.Set(Gc, "currEnergy", 4);
         var refused = new List<Action>
         {
             () => Play.Run(DoubleTap(At(Slot(locked)))),

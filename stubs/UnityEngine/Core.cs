@@ -310,10 +310,10 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => Host.timers.Add(new Host.Timer { owner = this, method = methodName, due = Time.time + time, repeat = -1 });
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.timers.Add(new Host.Timer { owner = this, method = methodName, due = Time.time + time, repeat = repeatRate });
 
-        public void CancelInvoke()
+        public void CancelInvoke(string methodName = null)
         {
             foreach (Host.Timer t in Host.timers)
-                if (ReferenceEquals(t.owner, this))
+                if (ReferenceEquals(t.owner, this) && (methodName == null || t.method == methodName))
                     t.dead = true;
         }
     }
