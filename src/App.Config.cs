@@ -100,7 +100,7 @@ public class AvConfigManager : Singleton<AvConfigManager>
         LoadDataConfig(ref configUndeads, "Configs/Undeads_Config");
         LoadDataConfig(ref configUndeadsPosition, "Configs/UndeadsPosition_Config");
         LoadDataConfig(ref configBuffUnit, "Configs/BuffUnit_Config");
-        LoadDataConfig(ref configLockTile, "Configs/LockTile_Config");
+        LoadDataConfig(ref configLockTile, "Configs/LockTile_Config");        
         LoadDataConfig(ref configString, "Configs/zLocalization_Config");
                 
         
