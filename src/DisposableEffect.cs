@@ -11,7 +11,6 @@ public class DisposableEffect : MonoBehaviour
     private float duration;
     private float timer;
     private bool isFlying;
-    private bool isStarted;
     private bool isFollowTarget;
     private bool isLanded = true;
 
@@ -24,7 +23,6 @@ public class DisposableEffect : MonoBehaviour
         this.onDone = onDone;
         isFollowTarget = true;
         timer = 0f;
-        isStarted = false;
         isLanded = false;
         if (duration <= 0)
         {
@@ -39,7 +37,6 @@ public class DisposableEffect : MonoBehaviour
         endPos = position;
         isFollowTarget = false;
         timer = 0f;
-        isStarted = false;
         isLanded = duration <= 0;
         if (!isFlying || duration <= 0)
         {
@@ -47,13 +44,13 @@ public class DisposableEffect : MonoBehaviour
         }
     }
 
+    private void Start()
+    {
+        startPos = transform.position;
+    }
+
     private void Update()
     {
-        if (!isStarted)
-        {
-            startPos = transform.position;
-            isStarted = true;
-        }
         timer += Time.deltaTime;
         float t = duration > 0 && timer < duration ? timer / duration : 1f;
         if (isFollowTarget)

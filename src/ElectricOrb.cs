@@ -6,24 +6,17 @@ public class ElectricOrb : MonoBehaviour
 
     private Undead target;
     private float dame;
-    private bool isFlying;
 
     public void SetUpElectricOrb(Undead target, float dame, int skillLevel)
     {
         this.target = target;
         this.dame = dame + dame * skillLevel * 10 / 100;
-        isFlying = true;
     }
 
     void Update()
     {
-        if (!isFlying)
-        {
-            return;
-        }
         if (target == null || !target.gameObject.activeInHierarchy)
         {
-            isFlying = false;
             Destroy(gameObject);
             return;
         }
@@ -33,7 +26,6 @@ public class ElectricOrb : MonoBehaviour
         float distance = UtilFunctions.DistanceIgnoreZ(pos, to);
         if (distance <= step)
         {
-            isFlying = false;
             target.RecievedDame(dame);
             Destroy(gameObject);
             return;

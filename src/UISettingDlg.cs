@@ -14,13 +14,13 @@ public class UISettingDlg : GUIBaseDialogHandler
 
     public void OnbtnMusicClicked()
     {
-        PlayerPrefs.SetInt(Constant.MusicKey, PlayerPrefs.GetInt(Constant.MusicKey, 1) == 1 ? 0 : 1);
+        PlayerPrefs.SetInt(Constant.MusicKey, IsOn(Constant.MusicKey) ? 0 : 1);
         UpdateTexts();
     }
 
     public void OnbtnSoundClicked()
     {
-        PlayerPrefs.SetInt(Constant.SoundKey, PlayerPrefs.GetInt(Constant.SoundKey, 1) == 1 ? 0 : 1);
+        PlayerPrefs.SetInt(Constant.SoundKey, IsOn(Constant.SoundKey) ? 0 : 1);
         UpdateTexts();
     }
 
@@ -31,7 +31,12 @@ public class UISettingDlg : GUIBaseDialogHandler
 
     private void UpdateTexts()
     {
-        txtMusic.text = PlayerPrefs.GetInt(Constant.MusicKey, 1) == 1 ? "On" : "Off";
-        txtSound.text = PlayerPrefs.GetInt(Constant.SoundKey, 1) == 1 ? "On" : "Off";
+        txtMusic.text = IsOn(Constant.MusicKey) ? "On" : "Off";
+        txtSound.text = IsOn(Constant.SoundKey) ? "On" : "Off";
+    }
+
+    private static bool IsOn(string key)
+    {
+        return PlayerPrefs.GetInt(key, 1) == 1;
     }
 }
