@@ -42,7 +42,7 @@ public class MiscTests
         audios = AudiosSince(mark);
         Assert.Equal(0.5f, audios[0].Volume);
         Assert.Contains(audios, a => a.Volume == 0.2f);
-        Assert.All(audios, a => Assert.True(a.Paused));
+        Assert.All(audios, a => Assert.False(a.IsPlaying));
     }
 
     [Fact]

@@ -15,12 +15,10 @@ namespace BestHTTP
 
     public class HTTPResponse
     {
-        public int StatusCode { get; }
         public string DataAsText { get; }
 
-        internal HTTPResponse(int statusCode, string dataAsText)
+        internal HTTPResponse(string dataAsText)
         {
-            StatusCode = statusCode;
             DataAsText = dataAsText;
         }
     }
@@ -75,7 +73,7 @@ namespace BestHTTP
                             target.Query = target.Query.Length > 1 ? target.Query.Substring(1) + "&" + query : query;
                         message = await client.GetAsync(target.Uri);
                     }
-                    response = new HTTPResponse((int)message.StatusCode, await message.Content.ReadAsStringAsync());
+                    response = new HTTPResponse(await message.Content.ReadAsStringAsync());
                 }
                 catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
                 {

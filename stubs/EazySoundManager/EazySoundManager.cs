@@ -8,17 +8,14 @@ namespace Hellmade.Sound
     public class Audio
     {
         public uint AudioID { get; }
-        public AudioClip Clip { get; }
         public float Volume { get; }
         public bool Loop { get; }
         public bool Persist { get; }
         public bool IsPlaying { get; private set; } = true;
-        public bool Paused { get; private set; }
 
-        internal Audio(uint id, AudioClip clip, float volume, bool loop, bool persist)
+        internal Audio(uint id, float volume, bool loop, bool persist)
         {
             AudioID = id;
-            Clip = clip;
             Volume = volume;
             Loop = loop;
             Persist = persist;
@@ -26,10 +23,7 @@ namespace Hellmade.Sound
 
         public void Pause()
         {
-            if (!IsPlaying)
-                return;
             IsPlaying = false;
-            Paused = true;
         }
     }
 
@@ -43,14 +37,14 @@ namespace Hellmade.Sound
         {
             foreach (var id in musicAudio.Where(m => !m.Value.Persist).Select(m => m.Key).ToList())
                 musicAudio.Remove(id);
-            var audio = new Audio(++lastId, clip, volume, loop, persist);
+            var audio = new Audio(++lastId, volume, loop, persist);
             musicAudio[audio.AudioID] = audio;
             return audio.AudioID;
         }
 
         public static uint PlaySound(AudioClip clip, float volume)
         {
-            var audio = new Audio(++lastId, clip, volume, false, false);
+            var audio = new Audio(++lastId, volume, false, false);
             soundsAudio[audio.AudioID] = audio;
             return audio.AudioID;
         }

@@ -8,12 +8,6 @@ namespace MEC
 {
     public struct CoroutineHandle
     {
-        internal readonly int id;
-
-        internal CoroutineHandle(int id)
-        {
-            this.id = id;
-        }
     }
 
     public static class Timing
@@ -27,7 +21,6 @@ namespace MEC
         }
 
         private static readonly List<Routine> routines = new List<Routine>();
-        private static int lastId;
 
         public static Thread MainThread { get; private set; } = Thread.CurrentThread;
         public static float LocalTime { get; private set; }
@@ -61,16 +54,11 @@ namespace MEC
             routines.RemoveAll(r => r.done);
         }
 
-        public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine)
-        {
-            return RunCoroutine(coroutine, null);
-        }
-
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine, string tag)
         {
             if (coroutine != null)
                 routines.Add(new Routine { body = coroutine, tag = tag });
-            return new CoroutineHandle(++lastId);
+            return new CoroutineHandle();
         }
 
         public static int KillCoroutines()

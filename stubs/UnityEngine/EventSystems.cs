@@ -12,10 +12,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public PointerEventData()
-        {
-        }
-
         public PointerEventData(EventSystem eventSystem)
         {
         }

@@ -16,7 +16,7 @@ namespace UnityEngine
         internal static readonly List<(Object obj, float time)> destroys = new List<(Object, float)>();
         internal static readonly List<Timer> timers = new List<Timer>();
         internal static bool deferring;
-        internal static string pendingScene, activeScene = "";
+        internal static string pendingScene;
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Component> pendingLife = new List<Component>();
         private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -119,7 +119,6 @@ namespace UnityEngine
             LayerMask.ResetLayers();
             PlayerPrefs.values.Clear();
             pendingScene = null;
-            activeScene = "";
             press = null;
             Input.Clear();
             EventSystems.EventSystem.current.pointerOverUI = false;
@@ -135,7 +134,6 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (go.transform.parent == null && !go.kept)
                     DestroyNow(go);
-            activeScene = name;
             deferring = true;
             try
             {

@@ -16,10 +16,9 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static bool held, down, up;
+        private static bool down, up;
 
         public static Vector3 mousePosition { get; set; }
-        public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
 
@@ -27,14 +26,13 @@ namespace UnityEngine
         {
             down = pressed;
             up = !pressed;
-            held = pressed;
         }
 
         internal static void EndFrame() => down = up = false;
 
         internal static void Clear()
         {
-            held = down = up = false;
+            down = up = false;
             mousePosition = default;
         }
     }
@@ -214,20 +212,18 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset;
-
         internal virtual bool Contains(Vector2 point) => false;
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         internal override bool Contains(Vector2 point)
         {
             Vector3 s = transform.lossyScale, p = transform.position;
-            return Math.Abs(point.x - p.x - offset.x * s.x) <= Math.Abs(size.x * s.x) / 2
-                && Math.Abs(point.y - p.y - offset.y * s.y) <= Math.Abs(size.y * s.y) / 2;
+            return Math.Abs(point.x - p.x) <= Math.Abs(size.x * s.x) / 2
+                && Math.Abs(point.y - p.y) <= Math.Abs(size.y * s.y) / 2;
         }
     }
 
@@ -250,18 +246,12 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play(bool withChildren = true)
         {
-            foreach (ParticleSystem p in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
-                p.isPlaying = true;
         }
 
         public void Stop(bool withChildren = true)
         {
-            foreach (ParticleSystem p in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this })
-                p.isPlaying = false;
         }
     }
 
@@ -272,15 +262,9 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        private string playing;
-
-        public bool Play(string animation)
+        public void Play(string animation)
         {
-            playing = animation;
-            return true;
         }
-
-        public bool IsPlaying(string name) => playing == name;
     }
 
     public class CanvasGroup : Behaviour
