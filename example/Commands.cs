@@ -177,7 +177,7 @@ public static class Commands
         }
     }
 
-    static string PrefabID(string name)
+    public static string PrefabID(string name)
     {
         return new string(name.Replace("(Clone)", "").Where(char.IsDigit).ToArray());
     }
@@ -224,7 +224,7 @@ public static class Commands
         {
             Send<BaseHTTPHandler<BaseHTTPResponse>>(post, path, data, back);
         }
-        for (int i = 0; i < 180 && !done; i++)
+        for (int i = 0; i < 180 && !done && UnityEngine.Object.FindObjectOfType<UIMessageBox>() == null; i++)
         {
             Host.RunFrame(Step);
             System.Threading.Thread.Sleep(33);

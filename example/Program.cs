@@ -12,7 +12,7 @@ public static class Program
         string saveDir = Environment.GetEnvironmentVariable("SAVE_DIR") ?? Path.Combine(Path.GetTempPath(), "lanegarden");
         Directory.CreateDirectory(saveDir);
         Application.persistentDataPath = saveDir;
-        Scenes.ServerUri = Environment.GetEnvironmentVariable("GAME_SERVER") ?? Scenes.ServerUri;
+        Scenes.ServerUri = Environment.GetEnvironmentVariable("GAME_SERVER");
 
         Scenes.Setup();
         SceneManager.LoadScene(args.Length > 0 ? args[0] : "scene_loading");

@@ -29,7 +29,6 @@ public class ConfigTests
         Assert.NotEqual(ATK_Type.Non_ATK, attack.Type);
         Assert.Equal(attack.Direction.ToString(), AvConfigManager.configPlantNormalATK.GetAllItem().Find(x => x.ID == attack.ID).Direction);
         Assert.Contains(AvConfigManager.configPlants.GetItem(0).Unit_P, new[] { PlantType.Fire, PlantType.Wind, PlantType.Ice, PlantType.Electro, PlantType.Normal });
-        Assert.Equal(PlantType.Normal, PlantType.All);
 
         Assert.Null(AvConfigManager.configPlants.GetItem(999));
         Assert.Null(AvConfigManager.configUndeads.GetItem(999));

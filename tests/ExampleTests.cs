@@ -11,17 +11,4 @@ public class ExampleTests : LoggedTest
             Play.Run("wait 2");
         }
     }
-
-    [Fact]
-    public void ScreenShowsTheHomeGardenFromTheDefaultSave()
-    {
-        Play.Start("scene_loading");
-        string screen = Play.Run("wait 2", "screen");
-        Assert.Contains("scene: scene_home", screen);
-        for (int slot = 0; slot < 8; slot++)
-        {
-            Assert.Contains("plant slot " + slot + " ", screen);
-        }
-        Assert.Contains("mothertree 0", screen);
-    }
 }

@@ -24,7 +24,7 @@ public class HomeTests : LoggedTest
     {
         return string.Join(",", Object.FindObjectsOfType<ItemBase>()
             .Where(item => item.transform.Find(mark).gameObject.activeSelf)
-            .Select(item => int.Parse(new string(item.name.Where(char.IsDigit).ToArray())))
+            .Select(item => int.Parse(Commands.PrefabID(item.name)))
             .OrderBy(id => id));
     }
 
