@@ -26,8 +26,8 @@ public class MapManager : MonoBehaviour
     {
         plantLayout = plantContainer.GetComponent<SlotLayout>();
         _dicPlanstInMap = new Dictionary<int, GameObject>();
-        // This holds the loaded map object itself, so swaps and changes edit it in memory. Nothing
-        // here writes it back to disk.
+        // This holds the loaded map object itself, so swaps and changes edit it in memory. A swap
+        // writes it back to disk at once; a change waits for the inventory's Save.
         gameMapData = SaveDataManager.Instance.GetMap();
     }
 
@@ -142,7 +142,7 @@ public class MapManager : MonoBehaviour
         // run.
         _dicPlanstInMap[A_SlotID] = B_Tr;
         _dicPlanstInMap[B_SlotID] = A_Tr;
-
+        SaveDataManager.Instance.SaveMap(gameMapData);
     }
 
     public void OnPlantLongClicked(int slotID)

@@ -66,6 +66,7 @@ public class HomeTests : LoggedTest
         Assert.Contains("plant slot 0 id 6 hp", screen);
         Assert.Contains("plant slot 6 id 8 hp", screen);
         Assert.Equal(new List<int> { 6, 9, 10, 11, 4, 5, 8, 7 }, Garden());
+        Assert.Equal(Garden(), Saved().listPlants);
 
         screen = Play.Run("down 1.76 0.3", "wait 1", "up", "screen");
         var plant = AvConfigManager.configPlants.GetItem(8);
@@ -76,6 +77,7 @@ public class HomeTests : LoggedTest
         Assert.Contains("scene: scene_inventory_mothertrees", Play.Run("button MenuScreen.OnbtnMotherTreesClicked", "screen"));
         Assert.Contains("scene: scene_inventory_plants", Play.Run("button InventoryMotherTreesScreen.OnbtnBackClicked",
             "button MenuScreen.OnbtnPlantsClicked", "screen"));
+        Assert.Equal(new List<int> { 6, 9, 10, 11, 4, 5, 8, 7 }, Garden());
         screen = Play.Run("button InventoryPlantsScreen.OnbtnBackClicked", "button MenuScreen.OnbtnPlayClicked 1", "wait 0.5", "screen");
         Assert.Contains("scene: scene_gameplay", screen);
         Assert.Contains("txtOpponentView: Opponent\\nView", screen);
