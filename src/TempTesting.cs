@@ -32,12 +32,21 @@ public class TempTesting : MonoBehaviour
         // A null controller is passed, so plant code reached from here must cope without one.
         testPlant.Init(null, AvConfigManager.configPlants.GetItem(0), CharObjectType.Plant);
         testPlant2.Init(null, AvConfigManager.configPlants.GetItem(6), CharObjectType.Plant);
+        for (int i = 0; i < testUndead.Count; i++)
+        {
+            testUndead[i].Init(ManualSingletonMono<GamePlayController>.Instance, AvConfigManager.configUndeads.GetItem(i), AvConfigManager.configUndeadsPosition.GetItem(i), CharObjectType.Undead);
+        }
         canUpdate = true;
     }
 
     private void Update()
     {
         if (!canUpdate) return;
+        foreach (var undead in testUndead.FindAll(x => x.CurrentHP <= 0))
+        {
+            undead.gameObject.SetActive(false);
+            testUndead.Remove(undead);
+        }
 
         testPlant.Normal_Attack(testUndead);
         testPlant.Skill(testUndead);

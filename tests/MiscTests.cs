@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class MiscTests
+public class MiscTests : LoggedTest
 {
     static List<Audio> AudiosSince(uint mark)
     {
@@ -87,29 +87,17 @@ public class MiscTests
     }
 
     [Fact]
-    public void TestHarnessPlantsAttackAndUseSkillsOnItsUndeadAfterOneSecond()
+    public void TestHarnessPlantsAttackUseSkillsAndKillItsUndeadAfterOneSecond()
     {
-        var errors = new List<string>();
-        Application.LogCallback log = (text, stack, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(stack); };
-        Application.logMessageReceived += log;
-        try
-        {
-            Play.Start("scene_test");
-            var test = Play.Find<TempTesting>();
-            Play.Run("wait 0.9");
-            Assert.All(test.testUndead, u => Assert.Equal(0f, u.CurrentHP));
-            Play.Run("wait 0.3");
-            Assert.NotNull(Play.Find<FireRing>());
-            Play.Run("wait 8");
-            Assert.All(test.testUndead, u => Assert.True(u.CurrentHP < 0));
-            // The harness never Inits its undead (mData, gameControl null): each hit throws there.
-            Assert.Contains(errors, s => s.Contains("Undead.RecievedDame"));
-            Assert.Contains(errors, s => s.Contains("Undead.<Die>"));
-            Assert.All(errors, s => Assert.StartsWith("   at Undead.", s));
-        }
-        finally
-        {
-            Application.logMessageReceived -= log;
-        }
+        Play.Start("scene_test");
+        var undead = new List<Undead>(Play.Find<TempTesting>().testUndead);
+        Play.Run("wait 0.9");
+        Assert.All(undead, u => Assert.Equal(0f, u.CurrentHP));
+        Play.Run("wait 0.3");
+        Assert.NotNull(Play.Find<FireRing>());
+        Play.Run("wait 8");
+        Assert.Contains(undead, u => !u.gameObject.activeSelf);
+        Assert.All(undead, u => Assert.True(!u.gameObject.activeSelf || u.CurrentHP < u.DefaultHP));
+        Assert.Equal(undead.FindAll(u => u.gameObject.activeSelf), Play.Find<TempTesting>().testUndead);
     }
 }
