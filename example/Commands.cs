@@ -63,6 +63,12 @@ public static class Commands
         catch (FormatException)
         {
         }
+        catch (TargetParameterCountException)
+        {
+        }
+        catch (ArgumentException)
+        {
+        }
         output.WriteLine(Usage);
         return true;
     }
@@ -209,6 +215,7 @@ public static class Commands
             string value = eq < 0 ? "" : field.Substring(eq + 1);
             data[eq < 0 ? field : field.Substring(0, eq)] = value.Length == 0 ? null : value;
         }
+        object box = ShownBox();
         object reply = null;
         bool done = false;
         Action<object> back = r => { reply = r; done = true; };
@@ -224,12 +231,18 @@ public static class Commands
         {
             Send<BaseHTTPHandler<BaseHTTPResponse>>(post, path, data, back);
         }
-        for (int i = 0; i < 180 && !done && UnityEngine.Object.FindObjectOfType<UIMessageBox>() == null; i++)
+        for (int i = 0; i < 180 && !done && ShownBox() == box; i++)
         {
             Host.RunFrame(Step);
             System.Threading.Thread.Sleep(33);
         }
         output.WriteLine(done ? JsonUtility.ToJson(reply) : "no reply");
+    }
+
+    static object ShownBox()
+    {
+        var box = UnityEngine.Object.FindObjectOfType<UIMessageBox>();
+        return box == null ? null : typeof(UIMessageBox).GetField("mData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
     }
 
     static void Send<T>(bool post, string path, Dictionary<string, object> data, Action<object> back)

@@ -79,5 +79,7 @@ public class SaveTests
 
         Singleton<SaveDataManager>.Instance.Token = 1.5f;
         Assert.Equal(1.5f, Singleton<SaveDataManager>.Instance.Token);
+        Host.Reset();
+        Assert.Equal(1.5f, Singleton<SaveDataManager>.Instance.Token);
     }
 }

@@ -190,6 +190,7 @@ public class MatchTests : LoggedTest
 
         var panel = GameplayScreen.Instance.transform.Find("PanelUpgradeUndead").GetComponent<CanvasGroup>();
         var profile = (RectTransform)GameplayScreen.Instance.transform.Find("PanelProfile");
+        Assert.Equal(0f, panel.alpha);
         Play.Run("button GameplayScreen.OnbtnUpgradeUndeadClick", "button GameplayScreen.OnbtnAvatarClicked", "wait 1.1");
         Assert.Equal(1f, panel.alpha);
         Assert.Equal(800f, profile.sizeDelta.x);

@@ -117,7 +117,7 @@ namespace UnityEngine
             coroutines.Clear();
             prefabs.Clear();
             LayerMask.ResetLayers();
-            PlayerPrefs.values.Clear();
+            PlayerPrefs.values = null;
             pendingScene = null;
             press = null;
             Input.Clear();

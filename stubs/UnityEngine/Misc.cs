@@ -1,7 +1,9 @@
 // Stand-in for Unity's engine services and small components: Time, Input, Screen, Application, Debug, PlayerPrefs, JsonUtility, Resources, Camera, Physics2D and the rest.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
@@ -87,12 +89,36 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        internal static Dictionary<string, object> values;
+        private static string file => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
 
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+
+        private static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values == null)
+                {
+                    values = new Dictionary<string, object>();
+                    foreach (string line in File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+                    {
+                        string[] parts = line.Split('\t');
+                        values[parts[0]] = parts[1] == "int" ? int.Parse(parts[2], CultureInfo.InvariantCulture) : (object)float.Parse(parts[2], CultureInfo.InvariantCulture);
+                    }
+                }
+                return values;
+            }
+        }
+
+        private static void Set(string key, object value)
+        {
+            Values[key] = value;
+            File.WriteAllLines(file, values.Select(pair => pair.Key + "\t" + (pair.Value is int ? "int" : "float") + "\t" + Convert.ToString(pair.Value, CultureInfo.InvariantCulture)));
+        }
     }
 
     public static class JsonUtility
