@@ -611,6 +611,14 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         }
     }
 
+    public void TimerEnd()
+    {
+        _currentGameplayState = EGameplayState.EndGame;
+        CancelInvoke("OnEndManagementPhrase");
+        UtilFunctions.KillWaiting(gameObject);
+        gameplayUI.EndGame();
+    }
+
     public Vector3 PlantSlotPosition(int slotIndex)
     {
         return plantLayout.slots[slotIndex].position;
@@ -1088,11 +1096,11 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         return nearList;
     }
 
-    public void AuraAddPlantDame(PlantType plantType, float percent) // Hero Aura
+    public void AuraAddPlantDame(PlantType plantType, float percent, Plant plant = null) // Hero Aura
     {
         foreach (var item in dicPlants)
         {
-            if (item.Value != null)
+            if (item.Value != null && (plant == null || item.Value == plant))
             {
                 // Normal applies to every plant regardless of type.
                 if (plantType == PlantType.Normal) //all
@@ -1453,6 +1461,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         }
 
         dicPlants[randomEmptyPos] = mPlant;
+        mMotherTree.Aura(mPlant);
 
         // Summoning onto a locked tile yields a locked plant.
         if (dicSlots[randomEmptyPos])

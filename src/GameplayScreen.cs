@@ -445,7 +445,7 @@ public class GameplayScreen : SingletonMono<GameplayScreen> {
 		{
 			txtTimer.text = string.Format("{0:0}:{1:00}", 0, 0);
 			
-			EndGame();
+			GamePlayController.Instance.TimerEnd();
 		}
 		else
 		{

@@ -42,7 +42,7 @@ public class MotherTree : CharObject
 
     public override void Init(GamePlayController control, object data, CharObjectType type)
     {
-        // Aura runs at the end, once mData and gameControl are set.
+        // Aura runs for each plant as it enters the field (GamePlayController.SummonPlant).
         base.Init(control, data, type);
         if (data == null)//bỏ qua nếu là placeholder slot
         {
@@ -63,10 +63,9 @@ public class MotherTree : CharObject
         Dame = mData.Dame;
         Defense = mData.DEF;
         CountDown = CountDownReset;
-        Aura();
     }
 
-    protected override void Aura()
+    public void Aura(Plant plant)
     {
         if (mData == null)
         {
@@ -76,16 +75,16 @@ public class MotherTree : CharObject
         switch (mData.ID)
         {
             case 0:
-                gameControl.AuraAddPlantDame(PlantType.Fire, 20f);
+                gameControl.AuraAddPlantDame(PlantType.Fire, 20f, plant);
                 break;
 
             case 1:
-                gameControl.AuraAddPlantDame(PlantType.Electro, 20f);
+                gameControl.AuraAddPlantDame(PlantType.Electro, 20f, plant);
                 break;
 
             case 2:
 
-                gameControl.AuraAddPlantDame(PlantType.All, 10f);
+                gameControl.AuraAddPlantDame(PlantType.All, 10f, plant);
                 break;
         }
     }

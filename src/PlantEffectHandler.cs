@@ -309,7 +309,7 @@ public class PlantEffectHandler : BaseEffectHandler
                 }
 
                 // Makes three random rolls. Each roll has a 50% chance to speed up the mother
-                // tree; otherwise it picks a random plant ID in [0, plant count).
+                // tree; otherwise it picks a random slot in [0, slot count) and speeds up its plant.
                 for (int i = 0; i < 3; i++)
                 {
                     float buffAmount = 50f + skillLevel * 5f;
@@ -334,7 +334,7 @@ public class PlantEffectHandler : BaseEffectHandler
                         GameObject fxTemp = Instantiate<GameObject>(skillEffect_Disposable, transform);
                         fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, ManualSingletonMono<GamePlayController>.Instance.DicPlants[moveSlowPlantID].gameObject);
                         fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
-                        ManualSingletonMono<GamePlayController>.Instance.SkillAddSpeed(moveSlowPlantID, buffAmount, 15f);
+                        ManualSingletonMono<GamePlayController>.Instance.SkillAddSpeed(ManualSingletonMono<GamePlayController>.Instance.DicPlants[moveSlowPlantID].GetID, buffAmount, 15f);
                     }
                 }
 

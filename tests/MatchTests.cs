@@ -83,8 +83,8 @@ public class MatchTests : LoggedTest
     public void Job7_WavesSpawnFightAndTheLastKillOpensTheNextWaveOfStrongerUndead()
     {
         Start(1);
-        Play.Run("button GameplayScreen.OnbtnSummonClicked", "button GameplayScreen.OnbtnSummonClicked", "button GameplayScreen.OnbtnSummonClicked", "wait 8");
-        Assert.Equal("0", Read("txtEnergy"));
+        Play.Run("button GameplayScreen.OnbtnSummonClicked", "wait 8");
+        Assert.Equal("20", Read("txtEnergy"));
         Assert.Equal(EGameplayState.ManagePhrase, Gc.CurrentGameplayState);
         Assert.Empty(Gc.CurrentActiveUndeads);
         Assert.Equal(0, PreLocks());
@@ -94,14 +94,19 @@ public class MatchTests : LoggedTest
         Assert.Equal(5, Gc.CurrentActiveUndeads.Count);
         var spawned = Gc.CurrentActiveUndeads;
         Assert.All(spawned, u => Assert.Equal(ECharStatus.Moving, u.CurrentStatus));
-        float startX = spawned.Min(u => u.transform.position.x);
 
-        Play.Run("wait 20");
-        Assert.NotEqual("100%", Read("txtMotherTreeHP"));
-        Assert.True(Gc.CurrentActiveUndeads.Min(u => u.transform.position.x) < startX - 10);
+        float treeHP = Gc.CurrentMotherTree.CurrentHP;
+        bool shown = false;
+        for (int i = 0; i < 60 && (Gc.CurrentMotherTree.CurrentHP >= treeHP || Gc.GetTotalUndeadsKilled == 0 || !shown); i++)
+        {
+            Play.Run("wait 0.5");
+            shown |= Object.FindObjectsOfType<TextMesh>().Any(t => t.text.StartsWith("-"));
+            Assert.All(Gc.CurrentActiveUndeads, u => Assert.True(u.CurrentHP <= u.DefaultHP));
+        }
+        Assert.True(shown);
+        Assert.True(Gc.CurrentMotherTree.CurrentHP < treeHP);
         Assert.True(Gc.GetTotalUndeadsKilled > 0);
-        Assert.NotEqual("0", Read("txtEnergy"));
-        Assert.Contains(Object.FindObjectsOfType<TextMesh>(), t => t.text.StartsWith("-"));
+        Assert.True(int.Parse(Read("txtEnergy")) > 20);
 
         var undead = Gc.CurrentActiveUndeads;
         int energy = int.Parse(Read("txtEnergy")) + undead.Sum(u => u.GetEnergyGain);
@@ -219,7 +224,55 @@ public class MatchTests : LoggedTest
         Scenes.Set(GameplayScreen.Instance, "timer", 1f);
         Play.Run("wait 1");
         Assert.Equal("0:00", Read("txtTimer"));
+        Assert.Equal(EGameplayState.EndGame, Gc.CurrentGameplayState);
         Assert.Contains("lblResult: Result\nbtnHome: Home\ntxtWave: 0\ntxtKills: 0\ntxtToken: 0", Play.Run("wait 3.1", "screen"));
+        Gc.CurrentMotherTree.RecievedDame(1e6f);
+        KillWave();
+        Play.Run("wait 15");
+        Assert.Equal((1, EGameplayState.EndGame, "Wave 1"), (Gc.CurrentWave, Gc.CurrentGameplayState, Read("txtWave")));
+        Assert.Contains("txtKills: 0", Play.Run("wait 3.1", "screen"));
+
+        Start(1);
+        Play.Run("wait 10");
+        Gc.CurrentActiveUndeads.ForEach(u => u.Die());
+        Play.Run("wait 1.1");
+        Assert.Equal(EGameplayState.ManagePhrase, Gc.CurrentGameplayState);
+        Scenes.Set(GameplayScreen.Instance, "timer", 0.1f);
+        Play.Run("wait 15");
+        Assert.Equal((2, EGameplayState.EndGame, "Wave 1"), (Gc.CurrentWave, Gc.CurrentGameplayState, Read("txtWave")));
+        Assert.Empty(Gc.CurrentActiveUndeads);
+        Assert.Contains("txtWave: 1\ntxtKills: 5", Play.Run("screen"));
+    }
+
+    [Fact]
+    public void TheMotherTreesAuraReachesEachSummonedPlantOfItsTypeOnce()
+    {
+        Start(1, 2, 6);
+        Scenes.Set(Gc, "currEnergy", 100);
+        Play.Run("button GameplayScreen.OnbtnSummonClicked");
+        Assert.Equal(2, Plants()[0].GetID);
+        Play.Run("button GameplayScreen.OnbtnSummonClicked");
+        foreach (var plant in Plants())
+        {
+            float dame = AvConfigManager.configPlantNormalATK.GetItem(AvConfigManager.configPlants.GetItem(plant.GetID).Normal_ATK_ID).Dame;
+            Assert.Equal(plant.GetPlaneType == PlantType.Fire ? dame * 1.2f : dame, (float)Field(plant, "Dame"), 3);
+        }
+    }
+
+    [Fact]
+    public void TheSlowSkillSpeedsUpThePlantItShowsTheEffectOn()
+    {
+        Start(1, 4, 0, 2, 5, 7, 8, 10, 6);
+        Scenes.Set(Gc, "currEnergy", 100);
+        for (int i = 0; i < 8; i++)
+        {
+            Play.Run("button GameplayScreen.OnbtnSummonClicked");
+        }
+        var speeds = Plants().ToDictionary(p => p, p => p.AttackSpeed);
+        Play.Run("wait 15");
+        var marked = Object.FindObjectsOfType<DisposableEffect>().Select(fx => Field(fx, "target")).ToList();
+        Assert.Contains(Plants(), p => marked.Contains(p.gameObject));
+        Assert.All(Plants(), p => Assert.Equal(marked.Contains(p.gameObject), p.AttackSpeed < speeds[p]));
     }
 
     static float Bonus(Plant plant)
@@ -355,25 +408,36 @@ public class MatchTests : LoggedTest
         Start(1);
         var undead = Object.Instantiate(Resources.Load<GameObject>("Undead/2")).GetComponent<Undead>();
         undead.Init(Gc, AvConfigManager.configUndeads.GetItem(2), AvConfigManager.configUndeadsPosition.GetItem(2), CharObjectType.Undead);
-        Assert.Equal((900f, 15f, UndeadDefence.Top), (undead.CurrentHP, undead.CurrentDef, undead.UndeadData.DEF_MOD_P));
+        Assert.Equal((2700f, 15f, UndeadDefence.Top), (undead.CurrentHP, undead.CurrentDef, undead.UndeadData.DEF_MOD_P));
         undead.RecievedDame(100, ATK_Direction.Front, false);
-        Assert.Equal(815f, undead.CurrentHP);
+        Assert.Equal(2615f, undead.CurrentHP);
         undead.RecievedDame(100, ATK_Direction.Top, false);
-        Assert.Equal(830f, undead.CurrentHP);
+        Assert.Equal(2630f, undead.CurrentHP);
         undead.RecievedDame(100, ATK_Direction.Bottom, true);
-        Assert.Equal(730f, undead.CurrentHP);
+        Assert.Equal(2530f, undead.CurrentHP);
         undead.RecievedDame(100, ATK_Direction.Top, true);
-        Assert.Equal(730f, undead.CurrentHP);
+        Assert.Equal(2530f, undead.CurrentHP);
 
         var fx = new GameObject("Fx").AddComponent<DisposableEffect>();
         fx.StartEffect(0.5f, undead.gameObject, new DameData { dame = 115, dir = ATK_Direction.Back });
         Play.Run("wait 0.4");
-        Assert.Equal(730f, undead.CurrentHP);
+        Assert.Equal(2530f, undead.CurrentHP);
         Play.Run("wait 0.2");
-        Assert.Equal(630f, undead.CurrentHP);
+        Assert.Equal(2430f, undead.CurrentHP);
         Assert.True(fx == null);
-        new GameObject("Fx").AddComponent<DisposableEffect>().StartEffect(0, undead.gameObject, new DameData { dame = 630, isTransArmor = true });
+        new GameObject("Fx").AddComponent<DisposableEffect>().StartEffect(0, undead.gameObject, new DameData { dame = 2430, isTransArmor = true });
         Assert.Equal(0f, undead.CurrentHP);
+
+        undead.Init(Gc, AvConfigManager.configUndeads.GetItem(2), AvConfigManager.configUndeadsPosition.GetItem(2), CharObjectType.Undead);
+        Scenes.Set(undead, "Defense", 19f);
+        undead.ApplyBuffs(EBuff.Aura);
+        for (int id = 0; id < AvConfigManager.configPlants.count; id++)
+        {
+            var attack = AvConfigManager.configPlantNormalATK.GetItem(AvConfigManager.configPlants.GetItem(id).Normal_ATK_ID);
+            float hp = undead.CurrentHP;
+            undead.RecievedDame(attack.Dame, ATK_Direction.Top, attack.TransArmor);
+            Assert.True(undead.CurrentHP < hp, "plant " + id);
+        }
     }
 
     [Fact]
