@@ -108,7 +108,7 @@ public class MapManager : MonoBehaviour
         var newPlant = Instantiate(prefab, this.plantContainer);
         newPlant.transform.position = plantLayout.slots[slotID].position;
         newPlant.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
-        var oldPlant = _dicPlanstInMap[slotID];
+        _dicPlanstInMap.TryGetValue(slotID, out var oldPlant);
         Destroy(oldPlant);
         _dicPlanstInMap[slotID] = newPlant;
         
@@ -127,16 +127,15 @@ public class MapManager : MonoBehaviour
         gameMapData.listPlants[A_SlotID] = B_ID;
         gameMapData.listPlants[B_SlotID] = A_ID;
         
-        var A_Tr = _dicPlanstInMap[A_SlotID];
-        var B_Tr = _dicPlanstInMap[B_SlotID];
+        _dicPlanstInMap.TryGetValue(A_SlotID, out var A_Tr);
+        _dicPlanstInMap.TryGetValue(B_SlotID, out var B_Tr);
 
-        // Both positions are read before either tween starts, so each plant moves to where the
-        // other was.
-        var A_Pos = A_Tr.transform.position;
-        var B_Pos = B_Tr.transform.position;
+        // Each plant moves to the other's slot.
+        var A_Pos = plantLayout.slots[A_SlotID].position;
+        var B_Pos = plantLayout.slots[B_SlotID].position;
 
-        A_Tr.transform.DOMove(B_Pos, 0.3f);
-        B_Tr.transform.DOMove(A_Pos, 0.3f);
+        A_Tr?.transform.DOMove(B_Pos, 0.3f);
+        B_Tr?.transform.DOMove(A_Pos, 0.3f);
 
         // Keys are slot ids, so the objects are exchanged in the dictionary while the 0.3 s moves
         // run.

@@ -85,6 +85,25 @@ public class HomeTests : LoggedTest
     }
 
     [Fact]
+    public void AnEmptySlotTakesASwappedPlantAtHomeAndADroppedPlantInTheInventory()
+    {
+        Play.Start("scene_loading");
+        Singleton<SaveDataManager>.Instance.SaveMap(new MapInfoData { MotherID = 0, listPlants = new List<int> { 1, 0, 3, -1, 4, 5, 6, 7 } });
+        string screen = Play.Run("wait 0.5", "down -6 4", "move -5 4", "move 5.64 4", "up", "wait 0.5", "screen");
+        Assert.Equal(new List<int> { -1, 0, 3, 1, 4, 5, 6, 7 }, Saved().listPlants);
+        Assert.Contains("plant slot 3 id 1 hp", screen);
+        Assert.DoesNotContain("plant slot 0 ", screen);
+
+        Play.Run("button MenuScreen.OnbtnPlantsClicked", "wait 0.5");
+        screen = Drag("PlantItem9", "-6 4");
+        Assert.Equal(new List<int> { 9, 0, 3, 1, 4, 5, 6, 7 }, Garden());
+        Assert.Contains("plant slot 0 id 9 hp", screen);
+        Assert.Equal("0,1,3,4,5,6,7,9", Marked("Image"));
+        Assert.Equal(12, Object.FindObjectsOfType<SkeletonGraphic>().Length);
+        Assert.True(Play.Find<ScrollRect>().horizontal);
+    }
+
+    [Fact]
     public void MotherTreeInventoryMarksPreviewsAndSavesTheTappedTree()
     {
         Play.Start("scene_inventory_mothertrees");
