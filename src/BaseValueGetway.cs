@@ -30,6 +30,7 @@ public class BaseHTTPResponse
 }
 
 
+[System.Serializable]
 public class VersionAppResponse : BaseHTTPResponse
 {
     public string version;
