@@ -580,7 +580,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         Debug.LogError("ObstacleDestroyed");
         if (targetOfUndead.Contains(inputObstacle))
         {
-            targetOfUndead.Pop();
+            targetOfUndead = new Stack<CharObject>(targetOfUndead.Where(x => x != inputObstacle).Reverse());
             Destroy(inputObstacle.gameObject);
 
             foreach (var undead in currentActiveUndeads)
