@@ -241,12 +241,13 @@ public class GameplayScreen : SingletonMono<GameplayScreen> {
 		isGetTokenPvU = true;
 		
 		tokenCollect.Play("Token_Flying");
+		Animation flyingToken = tokenCollect;
+		tokenCollect = null;
 		
 		// The delay lets the flying animation finish before the object is destroyed and the token
 		// is counted.
 		UtilFunctions.WaitForSecond(1.5f, gameObject, () => {
-			Destroy(tokenCollect.gameObject);
-			tokenCollect = null;
+			Destroy(flyingToken.gameObject);
 			
 			SetUIToken();
 		});

@@ -81,11 +81,9 @@ public class Plant : CharObject
             }
             else if(buffSameUnit > 0)
             {
+                // Takes back the bonus granted on the positive branch, from the kept percentage.
+                Dame -= buffSameUnit * defaultDame / 100;
                 buffSameUnit = 0;
-                // Runs only when value is zero or negative, so the added term is zero or below and
-                // the damage bonus granted earlier is never removed here; removing it needs the
-                // buff percentage, which is not kept.
-                Dame += value * defaultDame / 100;
                 if (IsEffectValid)
                     (effectHandler as PlantEffectHandler).BuffSameUnit(false);
             }
@@ -108,11 +106,9 @@ public class Plant : CharObject
             }
             else if (buffSameUnit > 0)
             {
+                // Undoes the cut made on the positive branch, from the kept percentage.
+                CountDownReset /= 1 - buffSameUnit / 100;
                 buffSameUnit = 0;
-                // Same as the damage buff: a zero value leaves CountDownReset unchanged, so the
-                // speed bonus applied on the positive branch stays in place after the buff is
-                // cleared.
-                CountDownReset -= (value) * CountDownReset / 100;
                 if (IsEffectValid)
                     (effectHandler as PlantEffectHandler).BuffSameUnit(false);
             }

@@ -466,7 +466,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     return;
                 }
 
-                if (!canActivateSkill)
+                if (!canActivateSkill || ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads.Count <= 0)
                 {
                     return;
                 }
@@ -478,7 +478,7 @@ public class PlantEffectHandler : BaseEffectHandler
                 GameObject cocoon = Instantiate<GameObject>(skillEffect_Disposable, transform);
                 cocoon.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                 cocoon.SetActive(true);
-                // Picks a random active undead; an empty list would throw.
+                // Picks a random active undead; the skill waits above while there is none.
                 Undead mummyTemp = ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads[UnityEngine.Random.Range(0, ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads.Count)];
                 // The argument 250 is passed to SetUpElectricOrb together with the skill level.
                 cocoon.GetComponent<ElectricOrb>().SetUpElectricOrb(mummyTemp, 250, skillLevel);
@@ -536,13 +536,13 @@ public class PlantEffectHandler : BaseEffectHandler
 
                     _undeadInRange.Clear();
                     _undeadInRange.Add(longestLiveUndead);
-                    // Gathers undead within 3.88 units of that target. The target itself is added
-                    // again by this loop, so it gets two rolls.
+                    // Gathers undead within 3.88 units of that target. The target is already in the
+                    // list, so this loop skips it and it gets one roll.
                     float range = 3.88f;
                     //add undead in range of longest live undead
                     foreach (Undead undeadTemp in _currentUndeadList)
                     {
-                        if (UtilFunctions.DistanceIgnoreZ(longestLiveUndead.GetPos(), undeadTemp.GetPos()) <= range)
+                        if (undeadTemp != longestLiveUndead && UtilFunctions.DistanceIgnoreZ(longestLiveUndead.GetPos(), undeadTemp.GetPos()) <= range)
                         {
                             _undeadInRange.Add(undeadTemp);
                         }
@@ -551,10 +551,10 @@ public class PlantEffectHandler : BaseEffectHandler
                     foreach (Undead undeadTemp in _undeadInRange)
                     {
                         // Random.Range(0, 100) <= 10 is true for 11 of the 100 values, an 11%
-                        // chance. On success it kills the chosen target, not undeadTemp.
+                        // chance. On success it kills undeadTemp.
                         if (UnityEngine.Random.Range(0, 100) <= 10)
                         {
-                            longestLiveUndead.Die();
+                            undeadTemp.Die();
                         }
                         else
                         {
@@ -652,11 +652,11 @@ public class PlantEffectHandler : BaseEffectHandler
         lvUp.gameObject.SetActive(true);
         lvUp.Play(true);
 
-        // Cancels this object's pending waits, including skill timers such as the aura removal, so
-        // the effect can restart its 1.5-second hide.
-        UtilFunctions.KillWaiting(gameObject);
+        // Cancels only the effect's own pending hide, so it can restart its 1.5-second hide; the
+        // skill timers such as the aura removal keep running.
+        UtilFunctions.KillWaiting(lvUp.gameObject);
 
-        UtilFunctions.WaitForSecond(1.5f, gameObject, () =>
+        UtilFunctions.WaitForSecond(1.5f, lvUp.gameObject, () =>
         {
             lvUp.gameObject.SetActive(false);
         });

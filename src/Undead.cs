@@ -16,6 +16,7 @@ public class Undead : CharObject
     private float moveSpeed;
 
     private bool isSkill7Actived;
+    private bool isDead;
     private float AuraBonus;
     private CharObject mTarget;
 
@@ -147,6 +148,7 @@ public class Undead : CharObject
         }
         // Skill7: Can only be activated 1 times
         isSkill7Actived = false;
+        isDead = false;
     }
 
     void CheckUndeadAutoDie()
@@ -248,7 +250,7 @@ public class Undead : CharObject
         UpdateMovementByExternalForce();
 
         // Skip update based on character status
-        if (isBlockingCharAction) return;
+        if (isBlockingCharAction || isDead) return;
         this.CheckIsCanContinueMOve();
         if (ECharStatus.Moving != this.CurrentStatus) return;
 
@@ -302,9 +304,8 @@ public class Undead : CharObject
     {
         if (!_externalForce_isAffect) return;
         var moveStep = _externalForce_Strength * Time.deltaTime;
-        // Uses x and y distance to finish, but only x is moved, so a target with a different y
-        // finishes only once y is within one step.
-        if (UtilFunctions.DistanceIgnoreZ(this.gameObject.transform.position, _externalForce_Position) <= Mathf.Abs(moveStep))
+        // Only x is moved, so only the x distance decides the finish; y is left as it is.
+        if (UtilFunctions.DistanceIgnoreYZ(this.gameObject.transform.position, _externalForce_Position) <= Mathf.Abs(moveStep))
         {
             Debug.Log("Reach external force stop position");
             this.gameObject.transform.position = new Vector3(_externalForce_Position.x, transform.position.y, transform.position.z);
@@ -413,7 +414,7 @@ public class Undead : CharObject
 
     public override void Normal_Attack(object target)
     {
-        if (isBlockingCharAction) return;
+        if (isBlockingCharAction || isDead) return;
         if (this.mData == null || target == null || this.mData.CD_ATK <= 0)
         {
             return;
@@ -444,7 +445,7 @@ public class Undead : CharObject
 
     public override void Skill(object targets)
     {
-        if (this.mData == null)
+        if (this.mData == null || isDead)
         {
             return;
         }
@@ -491,9 +492,10 @@ public class Undead : CharObject
     public override void RecievedDame(float dame)
     {
         var previousHP = CurrentHP;
-        // Defense is taken from each hit. A hit below CurrentDef raises HP, so the hit effect
+        // Defense is taken from each hit. A hit below CurrentDef does nothing, and the hit effect
         // plays only when HP actually fell.
         this.CurrentHP -= (dame - this.CurrentDef);
+        if (this.CurrentHP > previousHP) this.CurrentHP = previousHP;
         if (previousHP - CurrentHP > 0)
         {
             PlayFXRecievedDamged(previousHP - CurrentHP);
@@ -521,7 +523,7 @@ public class Undead : CharObject
     {
         var previousHP = CurrentHP;
         // Pierced hits ignore defense. A hit from the direction the undead guards gives back 100
-        // HP, which can cancel the hit or make it heal.
+        // HP, which can cancel the hit but never heal.
         this.CurrentHP -= (dame - (isTransMor ? 0 : this.CurrentDef));
         switch (dir)
         {
@@ -538,6 +540,7 @@ public class Undead : CharObject
                 if (this.mData.DEF_MOD_P == UndeadDefence.Bottom) this.CurrentHP += 100;
                 break;
         }
+        if (this.CurrentHP > previousHP) this.CurrentHP = previousHP;
         if (previousHP - CurrentHP > 0)
         {
             PlayFXRecievedDamged(previousHP - CurrentHP);
@@ -550,8 +553,11 @@ public class Undead : CharObject
 
     public override void Die()
     {
-        // Removal is delayed by one second for the death presentation. Killing undead 8 resets
-        // every undead's aura bonus, including bonuses from other sources.
+        // Runs once per life; the undead stops acting at once. Removal is delayed by one second for
+        // the death presentation. Killing undead 8 resets every undead's aura bonus, including
+        // bonuses from other sources.
+        if (isDead) return;
+        isDead = true;
         UpdateCharStatus(ECharStatus.Moving);
         UtilFunctions.WaitForSecond(1f, gameObject, () =>
         {

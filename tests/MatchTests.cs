@@ -153,8 +153,13 @@ public class MatchTests : LoggedTest
 
         KillWave();
         Assert.Equal("0", Read("txtToken"));
+        Play.Run("button GameplayScreen.OnTokenClicked", "wait 1");
+        GameplayScreen.Instance.PlayFxTokenPvUDrop(Vector3.zero);
+        Play.Run("wait 0.6");
+        string token = Read("txtToken");
+        Assert.NotEqual("0", token);
         Play.Run("button GameplayScreen.OnTokenClicked", "wait 1.6");
-        Assert.NotEqual("0", Read("txtToken"));
+        Assert.NotEqual(token, Read("txtToken"));
         Assert.Equal(float.Parse(Read("txtToken")), Singleton<SaveDataManager>.Instance.Token);
 
         int energy = int.Parse(Read("txtEnergy"));
@@ -298,6 +303,23 @@ public class MatchTests : LoggedTest
         Play.Run("down " + At(7), "move " + At(6), "up");
         Assert.All(fire, p => Assert.True(Linked(p)));
         Assert.Equal(dame, fire.Select(p => (float)Field(p, "Dame")));
+
+        Start(1, 3, 4, 9);
+        Scenes.Set(Gc, "currEnergy", 100);
+        Play.Run("button GameplayScreen.OnbtnSummonClicked", "button GameplayScreen.OnbtnSummonClicked", "button GameplayScreen.OnbtnSummonClicked");
+        var wind = Plants();
+        for (int i = 0; i < 3; i++)
+        {
+            Gc.SwapPlants(Slot(wind[i]), new[] { 0, 2, 7 }[i]);
+        }
+        Assert.All(wind, p => Assert.False(Linked(p)));
+        var speeds = wind.ToDictionary(p => p, p => p.AttackSpeed);
+        Gc.SwapPlants(7, 1);
+        Assert.All(wind, p => Assert.True(Linked(p)));
+        Assert.All(wind, p => Assert.Equal(speeds[p] * 0.9f, p.AttackSpeed, 4));
+        Gc.SwapPlants(1, 7);
+        Assert.All(wind, p => Assert.False(Linked(p)));
+        Assert.All(wind, p => Assert.Equal(speeds[p], p.AttackSpeed, 4));
     }
 
     [Fact]
@@ -412,20 +434,22 @@ public class MatchTests : LoggedTest
         undead.RecievedDame(100, ATK_Direction.Front, false);
         Assert.Equal(2615f, undead.CurrentHP);
         undead.RecievedDame(100, ATK_Direction.Top, false);
-        Assert.Equal(2630f, undead.CurrentHP);
+        Assert.Equal(2615f, undead.CurrentHP);
+        undead.RecievedDame(10);
+        Assert.Equal(2615f, undead.CurrentHP);
         undead.RecievedDame(100, ATK_Direction.Bottom, true);
-        Assert.Equal(2530f, undead.CurrentHP);
+        Assert.Equal(2515f, undead.CurrentHP);
         undead.RecievedDame(100, ATK_Direction.Top, true);
-        Assert.Equal(2530f, undead.CurrentHP);
+        Assert.Equal(2515f, undead.CurrentHP);
 
         var fx = new GameObject("Fx").AddComponent<DisposableEffect>();
         fx.StartEffect(0.5f, undead.gameObject, new DameData { dame = 115, dir = ATK_Direction.Back });
         Play.Run("wait 0.4");
-        Assert.Equal(2530f, undead.CurrentHP);
+        Assert.Equal(2515f, undead.CurrentHP);
         Play.Run("wait 0.2");
-        Assert.Equal(2430f, undead.CurrentHP);
+        Assert.Equal(2415f, undead.CurrentHP);
         Assert.True(fx == null);
-        new GameObject("Fx").AddComponent<DisposableEffect>().StartEffect(0, undead.gameObject, new DameData { dame = 2430, isTransArmor = true });
+        new GameObject("Fx").AddComponent<DisposableEffect>().StartEffect(0, undead.gameObject, new DameData { dame = 2415, isTransArmor = true });
         Assert.Equal(0f, undead.CurrentHP);
 
         undead.Init(Gc, AvConfigManager.configUndeads.GetItem(2), AvConfigManager.configUndeadsPosition.GetItem(2), CharObjectType.Undead);
@@ -438,6 +462,59 @@ public class MatchTests : LoggedTest
             undead.RecievedDame(attack.Dame, ATK_Direction.Top, attack.TransArmor);
             Assert.True(undead.CurrentHP < hp, "plant " + id);
         }
+    }
+
+    [Fact]
+    public void AKilledUndeadStopsAtOnceAndTheKillRollKillsTheUndeadThatRolledIt()
+    {
+        Start(1, 6);
+        Play.Run("button GameplayScreen.OnbtnSummonClicked");
+        var plant = Plants()[0];
+        var undead = Enumerable.Range(0, 3).Select(i => Object.Instantiate(Resources.Load<GameObject>("Undead/2")).GetComponent<Undead>()).ToList();
+        foreach (var u in undead)
+        {
+            u.Init(Gc, AvConfigManager.configUndeads.GetItem(2), AvConfigManager.configUndeadsPosition.GetItem(2), CharObjectType.Undead);
+            u.transform.position = plant.transform.position + new Vector3(2, 0);
+            u.CurrentHP = undead.IndexOf(u) == 0 ? 2000 : 2500;
+        }
+        ((List<Undead>)Field(Gc, "currentActiveUndeads")).AddRange(undead);
+        int seed = Enumerable.Range(0, 1000).First(s => { Random.InitState(s); return Random.Range(0, 100) > 10 && Random.Range(0, 100) <= 10; });
+        Random.InitState(seed);
+        bool[] killed = undead.Select(u => Random.Range(0, 100) <= 10).ToArray();
+        var handler = plant.GetComponentInChildren<PlantEffectHandler>();
+        Scenes.Set(handler, "canActivateSkill", true);
+        handler.DoSkillAttack((int)PlantSkillType.BeBeEmTrongLangTham, new List<Undead>(undead), 0);
+        Random.InitState(seed);
+        Play.Run("wait 2.2");
+        Assert.Equal(killed, undead.Select(u => !u.gameObject.activeSelf));
+        Assert.All(undead.Where(u => u.gameObject.activeSelf), u => Assert.Equal(undead.IndexOf(u) == 0 ? 1615 : 2115, u.CurrentHP));
+
+        Play.Run("wait 12");
+        var walker = Gc.CurrentActiveUndeads.First(u => u.CurrentStatus == ECharStatus.Moving && u.GetID != 2);
+        walker.RecievedDame(1e6f);
+        float x = walker.transform.position.x;
+        Play.Run("wait 0.9");
+        Assert.Equal(x, walker.transform.position.x);
+        Assert.True(walker.gameObject.activeSelf);
+        Play.Run("wait 0.2");
+        Assert.False(walker.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AFrozenBirdThawsOnTimeThroughALevelUpAndAPushOnItEnds()
+    {
+        Start(2, 5);
+        Play.Run("button GameplayScreen.OnbtnSummonClicked", "wait 16");
+        var bird = Gc.CurrentActiveUndeads.Single(u => u.GetID == 4);
+        Assert.Equal((ECharStatus.Lock, UnDeadType.Ground), (bird.CurrentStatus, bird.GetUndeadType()));
+        bird.MoveToPositionByExternalForce(bird.GetPos() + new Vector3(7.76f, 0f), 12f);
+        var plant = Plants()[0];
+        Play.Run(DoubleTap(At(Slot(plant))));
+        Assert.EndsWith("2", plant.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        plant.UpdateCharStatus(ECharStatus.Lock);
+        Play.Run("wait 10");
+        Assert.Equal((ECharStatus.Moving, UnDeadType.Air), (bird.CurrentStatus, bird.GetUndeadType()));
+        Assert.False(bird.IsMovingByExternalForce());
     }
 
     [Fact]
