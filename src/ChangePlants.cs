@@ -48,7 +48,7 @@ public class ChangePlants : MonoBehaviour
     {
         // A translucent, enlarged copy of the plant follows the pointer; the real plant stays in
         // its slot until the drop.
-        GameObject insObj = Instantiate(GameObjectUtils.LoadPrefab("Plants/" + mapManager.GetMapInfoData.listPlants[currSlotID]));
+        GameObject insObj = Instantiate(GameObjectUtils.LoadPrefab(Constant.PATH_PLANT + mapManager.GetMapInfoData.listPlants[currSlotID]));
         insObj.transform.position = new Vector3(pos.x, pos.y, -1);
         insObj.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
         SkeletonAnimation skeleton = insObj.GetComponent<SkeletonAnimation>();

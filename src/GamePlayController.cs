@@ -169,7 +169,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
     private void InitMotherTree()
     {
-        GameObject mPrefab = GameObjectUtils.LoadPrefab("MotherTree/" + gameMapData.MotherID);
+        GameObject mPrefab = GameObjectUtils.LoadPrefab(Constant.PATH_MOTHERTREE + gameMapData.MotherID);
         if (mPrefab == null)
         {
             Debug.Log("InitPlants!!! Invalid prefab path: MotherTree/" + gameMapData.MotherID);
@@ -179,7 +179,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         Vector3 mPos = mGameObject.transform.localPosition;
         // z = 10 keeps the tree in its own depth band, apart from undead (0..9) and plants
         // (12.5/13).
-        mGameObject.transform.localPosition = new Vector3(mPos.x, mPos.y, 10);
+        mGameObject.transform.localPosition = new Vector3(mPos.x, mPos.y, Constant.LAYER_MOTHERTREE);
 
         MotherTree mMotherTree = mGameObject.GetComponent<MotherTree>();
         ConfigMotherTreeItem motherTreeConfig = AvConfigManager.configMotherTrees.GetItem(gameMapData.MotherID);
@@ -231,14 +231,14 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         // Waits one frame so that objects started in the same frame are initialised before
         // spawning reads them.
         yield return new WaitForEndOfFrame();
-        float orderInLayer = 0;
+        float orderInLayer = Constant.LAYER_UNDEAD_TO;
 
         //First Time
         if (currentWave == 1)
         {
             for (int i = 0; i < listUndeadsToSpawn.Count; i++)
             {
-                GameObject gPrefab = GameObjectUtils.LoadPrefab("Undead/" + listUndeadsToSpawn[i]);
+                GameObject gPrefab = GameObjectUtils.LoadPrefab(Constant.PATH_UNDEAD + listUndeadsToSpawn[i]);
                 var uInitData = AvConfigManager.configUndeads.GetItem(listUndeadsToSpawn[i]);
                 var uStartPosInitData = AvConfigManager.configUndeadsPosition.GetItem(listUndeadsToSpawn[i]);
 
@@ -258,9 +258,9 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                 gUndeadGo.transform.position = new Vector3(newPos.x, newPos.y, orderInLayer);
                 gUndeadGo.transform.localScale = new Vector3(1.7f, 1.7f, 1.7f);
                 orderInLayer += 0.1f;
-                if (orderInLayer > 9)
+                if (orderInLayer > Constant.LAYER_UNDEAD_FROM)
                 {
-                    orderInLayer = 0;
+                    orderInLayer = Constant.LAYER_UNDEAD_TO;
                 }
 
                 var undeadScript = gUndeadGo.GetComponent<Undead>();
@@ -281,9 +281,9 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                 currentActiveUndeads[i].transform.position = new Vector3(newPos.x, newPos.y, orderInLayer);
                 currentActiveUndeads[i].transform.localScale = new Vector3(1.7f, 1.7f, 1f);
                 orderInLayer += 0.1f;
-                if (orderInLayer > 9)
+                if (orderInLayer > Constant.LAYER_UNDEAD_FROM)
                 {
-                    orderInLayer = 0;
+                    orderInLayer = Constant.LAYER_UNDEAD_TO;
                 }
 
                 var uInitData = currentActiveUndeads[i].UndeadData;
@@ -343,7 +343,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                             Debug.LogError("new Undead: " + newUndeadId);
 
                             //spawn new Undead
-                            GameObject newGPrefab = GameObjectUtils.LoadPrefab("Undead/" + newUndeadId);
+                            GameObject newGPrefab = GameObjectUtils.LoadPrefab(Constant.PATH_UNDEAD + newUndeadId);
                             uInitData = AvConfigManager.configUndeads.GetItem(newUndeadId);
                             uStartPosInitData = AvConfigManager.configUndeadsPosition.GetItem(newUndeadId);
 
@@ -359,9 +359,9 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                             gUndeadGo.transform.localScale = new Vector3(1.7f, 1.7f, 1f);
                             // Here the depth advances by a whole unit, not 0.1.
                             orderInLayer++;
-                            if (orderInLayer > 9)
+                            if (orderInLayer > Constant.LAYER_UNDEAD_FROM)
                             {
-                                orderInLayer = 0;
+                                orderInLayer = Constant.LAYER_UNDEAD_TO;
                             }
 
                             var undeadScript = gUndeadGo.GetComponent<Undead>();
@@ -440,7 +440,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         UtilFunctions.ClearAllWaiting();
         // On the first wave, five random undead are spawned. Later waves ignore this list, because
         // StartNewWave reuses the existing undead.
-        var newUndeads = RandomUndeads(5);
+        var newUndeads = RandomUndeads(GamePlayConst.DEFAULT_UNDEAD_COUNT);
         Debug.Log("ON START NEW WAVE!!! " + currentWave);
 
         if ((CurrentWave) % 5 == 0)
@@ -1143,8 +1143,8 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         var target_B = dicPlants[B_SlotID];
         // z is 12.5 for slots 4-7 and 13 for slots 0-3, which keeps one row drawn in front of the
         // other.
-        var aPos = new Vector3(plantLayout.slots[A_SlotID].position.x, plantLayout.slots[A_SlotID].position.y, A_SlotID > 3 ? 12.5f : 13);
-        var bPos = new Vector3(plantLayout.slots[B_SlotID].position.x, plantLayout.slots[B_SlotID].position.y, B_SlotID > 3 ? 12.5f : 13);
+        var aPos = new Vector3(plantLayout.slots[A_SlotID].position.x, plantLayout.slots[A_SlotID].position.y, A_SlotID > 3 ? Constant.LAYER_PLANTS_ROW2 : Constant.LAYER_PLANTS_ROW1);
+        var bPos = new Vector3(plantLayout.slots[B_SlotID].position.x, plantLayout.slots[B_SlotID].position.y, B_SlotID > 3 ? Constant.LAYER_PLANTS_ROW2 : Constant.LAYER_PLANTS_ROW1);
 
         if (target_A != null)
         {
@@ -1437,7 +1437,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         var randomEmptyPos = emptyPos[emptyIndex];
         var luckyPlantID = listPlants[luckyIndexID];
 
-        GameObject mPrefab = GameObjectUtils.LoadPrefab("Plants/" + luckyPlantID);
+        GameObject mPrefab = GameObjectUtils.LoadPrefab(Constant.PATH_PLANT + luckyPlantID);
         if (mPrefab == null)
         {
             Debug.Log("InitPlants!!! Invalid prefab path: Plants/" + luckyPlantID);
@@ -1445,7 +1445,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
         GameObject mGameObject = Instantiate(mPrefab, plantContainer);
         var newPos = plantLayout.slots[randomEmptyPos].position;
-        mGameObject.transform.position = new Vector3(newPos.x, newPos.y, randomEmptyPos > 3 ? 12.5f : 13f);
+        mGameObject.transform.position = new Vector3(newPos.x, newPos.y, randomEmptyPos > 3 ? Constant.LAYER_PLANTS_ROW2 : Constant.LAYER_PLANTS_ROW1);
 
         mGameObject.transform.localScale = new Vector3(1.7f, 1.7f, 1f);
 

@@ -559,7 +559,7 @@ public class GameplayScreen : SingletonMono<GameplayScreen> {
 			Destroy(plaintInfoObject);
 		}
 		
-		var spineGraphicPrefab = GameObjectUtils.LoadPrefab("Inventory/Plants/" + plantID).GetComponentInChildren<Spine.Unity.SkeletonGraphic>();
+		var spineGraphicPrefab = GameObjectUtils.LoadPrefab(Constant.PATH_INVENTORY_PLANT + plantID).GetComponentInChildren<Spine.Unity.SkeletonGraphic>();
 		
 		var plaintInfoGO = Instantiate(spineGraphicPrefab.gameObject, plantInfoContainer);
 		plaintInfoGO.transform.localScale = new Vector3(2f, 2f, 1f);

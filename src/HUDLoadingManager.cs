@@ -15,6 +15,6 @@ public class HUDLoadingManager : MonoBehaviour {
 			Singleton<AvConfigManager>.Instance.LoadAll();
 		}
 		
-		SingletonMonoAwake<SceneFader>.Instance.LoadScene("scene_home", null);
+		SingletonMonoAwake<SceneFader>.Instance.LoadScene(SceneName.Home, null);
 	}
 }

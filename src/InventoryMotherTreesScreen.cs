@@ -49,11 +49,11 @@ public class InventoryMotherTreesScreen : MonoBehaviour {
 		// Three mother trees, IDs 0 to 2, loaded from prefabs that match those indices.
 		for (int i = 0; i < 3; i++) {
 			
-			var prefab = GameObjectUtils.LoadPrefab("Inventory/MotherTrees/" + i);
+			var prefab = GameObjectUtils.LoadPrefab(Constant.PATH_INVENTORY_MOTHERTREE + i);
 
 			// The problem is only logged; Instantiate on a null prefab then throws.
 			if (null == prefab) {
-				Debug.Log("InitPlants!!! Invalid prefab path: " + "Inventory/MotherTrees/" + i);
+				Debug.Log("InitPlants!!! Invalid prefab path: " + Constant.PATH_INVENTORY_MOTHERTREE + i);
 			}
 
 			var go = Instantiate(prefab, containner);
@@ -96,7 +96,7 @@ public class InventoryMotherTreesScreen : MonoBehaviour {
 		// discards it.
 		gameMapData.MotherID = id;
 		
-		var go = Instantiate(GameObjectUtils.LoadPrefab("MotherTree/" + id), motherContainer);
+		var go = Instantiate(GameObjectUtils.LoadPrefab(Constant.PATH_MOTHERTREE + id), motherContainer);
 		go.transform.localPosition = Vector3.zero;
 		
 		if (null != mMotherTree) {
@@ -110,13 +110,13 @@ public class InventoryMotherTreesScreen : MonoBehaviour {
 	
 	public void OnbtnBackClicked() {
 		
-		SingletonMonoAwake<SceneFader>.Instance.LoadScene("scene_home", null);
+		SingletonMonoAwake<SceneFader>.Instance.LoadScene(SceneName.Home, null);
 	}
 	
 	public void OnbtnSaveClicked() {
 		
 		Singleton<SaveDataManager>.Instance.SaveMap(gameMapData);
 		
-		SingletonMonoAwake<SceneFader>.Instance.LoadScene("scene_home", null);
+		SingletonMonoAwake<SceneFader>.Instance.LoadScene(SceneName.Home, null);
 	}
 }

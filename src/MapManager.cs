@@ -68,7 +68,7 @@ public class MapManager : MonoBehaviour
                 Debug.Log("InitPlants!!! Invalid id: " + gameMapData.listPlants[i]);
                 continue;
             }
-            var prefab = GameObjectUtils.LoadPrefab("Plants/" + gameMapData.listPlants[i]);
+            var prefab = GameObjectUtils.LoadPrefab(Constant.PATH_PLANT + gameMapData.listPlants[i]);
             if (prefab == null)
             {
                 Debug.Log("InitPlants!!! Invalid prefab path: Plants/" + gameMapData.listPlants[i]);
@@ -90,7 +90,7 @@ public class MapManager : MonoBehaviour
         {
             return;
         }
-        var prefab = GameObjectUtils.LoadPrefab("MotherTree_Home/" + gameMapData.MotherID);
+        var prefab = GameObjectUtils.LoadPrefab(Constant.PATH_HOME_MOTHERTREE + gameMapData.MotherID);
         if (prefab == null)
         {
             Debug.Log("InitPlants!!! Invalid prefab path: MotherTree_Home/" + gameMapData.MotherID);
@@ -104,7 +104,7 @@ public class MapManager : MonoBehaviour
     /// </summary>
     public bool ChangePlant(int newPlantID, int slotID)
     {
-        var prefab = GameObjectUtils.LoadPrefab("Plants/" + newPlantID);
+        var prefab = GameObjectUtils.LoadPrefab(Constant.PATH_PLANT + newPlantID);
         var newPlant = Instantiate(prefab, this.plantContainer);
         newPlant.transform.position = plantLayout.slots[slotID].position;
         newPlant.transform.localScale = new Vector3(1.5f, 1.5f, 1f);

@@ -152,7 +152,7 @@ public class MotherTree : CharObject
         {
             // Range is in grid cells of 3.88 world units, measured along x only; range 2 reaches
             // 7.76 units either side.
-            if (Mathf.Abs(item.GetPos().x - GetPos().x) <= range * 3.88f)
+            if (Mathf.Abs(item.GetPos().x - GetPos().x) <= range * GamePlayConst.SLOT_WIDTH)
             {
                 result.Add(item);
             }

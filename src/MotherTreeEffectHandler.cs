@@ -90,7 +90,7 @@ public class MotherTreeEffectHandler : BaseEffectHandler
 				newSkillEffect.SetActive(true);
 				GameObject.Destroy(newSkillEffect, 5);
 				newSkillEffect.transform.parent = GamePlayController.Instance.InstantiateObjHolder;
-				newSkillEffect.transform.position = new Vector3(newSkillEffect.transform.position.x, newSkillEffect.transform.position.y, -1);
+				newSkillEffect.transform.position = new Vector3(newSkillEffect.transform.position.x, newSkillEffect.transform.position.y, Constant.LAYER_EFFECT_ABOVE_UNDEAD);
 				
 				var attackPos = GamePlayController.Instance.UndeadSlotPosition(0);
 
@@ -111,7 +111,7 @@ public class MotherTreeEffectHandler : BaseEffectHandler
 				newSkillEffect1.SetActive(true);
 				GameObject.Destroy(newSkillEffect1, 5);
 				newSkillEffect1.transform.parent = GamePlayController.Instance.InstantiateObjHolder;
-				newSkillEffect1.transform.position = new Vector3(-2, 1, -1);
+				newSkillEffect1.transform.position = new Vector3(-2, 1, Constant.LAYER_EFFECT_ABOVE_UNDEAD);
 				newSkillEffect1.transform.localScale = Vector3.one;
 
 				// The damage lands one second after the cast, on the list captured now, so undead

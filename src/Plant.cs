@@ -323,7 +323,7 @@ public class Plant : CharObject
         {
             // Range is given in cells, and one cell is taken as 3.88 world units; only the
             // horizontal distance is checked.
-            if (u.gameObject.activeSelf && Mathf.Abs(u.GetPos().x - GetPos().x) <= range * 3.88F )
+            if (u.gameObject.activeSelf && Mathf.Abs(u.GetPos().x - GetPos().x) <= range * GamePlayConst.SLOT_WIDTH)
                 tgs.Add(u);
         }
 

@@ -120,7 +120,7 @@ public class PlantEffectHandler : BaseEffectHandler
                 effectTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                 // Unlike the other branches, this one pins z to -1 instead of placing it relative
                 // to the target.
-                effectTemp.transform.position = new Vector3(effectTemp.transform.position.x, effectTemp.transform.position.y, -1f);
+                effectTemp.transform.position = new Vector3(effectTemp.transform.position.x, effectTemp.transform.position.y, Constant.LAYER_EFFECT_ABOVE_UNDEAD);
                 if (atkSound != null)
                 {
                     if ((int)PlantNormalAttackType.Bee == attackID)
@@ -210,7 +210,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     fxTemp.GetComponent<DisposableEffect>().StartEffectWithoutDmgData(1f, closestUndead.gameObject.transform.position, false);
                     // Puts the ring at a fixed world position; its start point is the closest
                     // undead given to StartEffectWithoutDmgData.
-                    fxTemp.transform.position = new Vector3(10f, -5.7f, 10f);
+                    fxTemp.transform.position = new Vector3(10f, -5.7f, Constant.LAYER_EFFECT_BELOW_UNDEAD);
                     fxTemp.GetComponent<FireRing>().Init(skillLevel);
                 }
 
@@ -287,7 +287,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     GameObject fxTemp = Instantiate(skillEffect_Disposable, effectSpawnPos, Quaternion.identity, transform);
                     fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                     fxTemp.SetActive(true);
-                    fxTemp.transform.position = new Vector3(fxTemp.transform.position.x, fxTemp.transform.position.y, 10f);
+                    fxTemp.transform.position = new Vector3(fxTemp.transform.position.x, fxTemp.transform.position.y, Constant.LAYER_EFFECT_BELOW_UNDEAD);
                     Obstacle obTemp = fxTemp.GetComponent<Obstacle>();
                     // Barrier health is 1000 + 100 per level, so level 3 gives 1300.
                     obTemp.Init(ManualSingletonMono<GamePlayController>.Instance, 1000f + skillLevel * 100f, 0f, 0f, 0f, CharObjectType.Obstacle);
@@ -454,7 +454,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     GameObject fxTemp = Instantiate(skillEffect_Disposable, transform);
                     fxTemp.GetComponent<DisposableEffect>().StartEffectWithoutDmgData(0f, effectSpawnPos, true);
                     fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
-                    fxTemp.transform.position = new Vector3(fxTemp.transform.position.x, fxTemp.transform.position.y, 10f);
+                    fxTemp.transform.position = new Vector3(fxTemp.transform.position.x, fxTemp.transform.position.y, Constant.LAYER_EFFECT_BELOW_UNDEAD);
                 });
                 break;
             //SpiderInSpider
@@ -538,7 +538,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     _undeadInRange.Add(longestLiveUndead);
                     // Gathers undead within 3.88 units of that target. The target is already in the
                     // list, so this loop skips it and it gets one roll.
-                    float range = 3.88f;
+                    float range = GamePlayConst.SLOT_WIDTH;
                     //add undead in range of longest live undead
                     foreach (Undead undeadTemp in _currentUndeadList)
                     {

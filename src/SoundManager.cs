@@ -17,7 +17,7 @@ public class SoundManager : SingletonMono<SoundManager>
 
         // A value of 1, the default, means music is on. The track loops, fades in over 5 s and
         // fades out over 0.5 s.
-        if(PlayerPrefs.GetInt("MusicKey", 1) == 1)
+        if(PlayerPrefs.GetInt(Constant.MusicKey, 1) == 1)
         {
             EazySoundManager.PlayMusic(clip, volum, true, false, 5, 0.5f);
         }
@@ -35,7 +35,7 @@ public class SoundManager : SingletonMono<SoundManager>
     public void PlaySound(AudioClip clip, float volum = 0.75f)
     {
 
-        if (PlayerPrefs.GetInt("SoundKey", 1) == 1)
+        if (PlayerPrefs.GetInt(Constant.SoundKey, 1) == 1)
         {
             EazySoundManager.PlaySound(clip,volum);
         }

@@ -45,7 +45,7 @@ public class SwapPlants : MonoBehaviour
         if (this.gameController.Plants[currSlotID] == null)
             return;
         // Fake Instance. Position Z = -1f 
-        var temp = Instantiate(GameObjectUtils.LoadPrefab("Plants/" + gameController.Plants[currSlotID].GetID));
+        var temp = Instantiate(GameObjectUtils.LoadPrefab(Constant.PATH_PLANT + gameController.Plants[currSlotID].GetID));
         temp.transform.position = new Vector3(pos.x, pos.y, -1f);
         temp.transform.localScale = new Vector3(1.5f, 1.5f, 1f); 
 

@@ -175,7 +175,7 @@ public class Undead : CharObject
         // The sign is negative because undead walk toward lower x. A Movement of 2 gives a speed
         // of -1.94 units per second, so a larger Movement means slower undead; a Movement of 0
         // gives infinity.
-        this.MoveSpeed = 3.88f / data.Movement * -1; // Speed left
+        this.MoveSpeed = GamePlayConst.SLOT_WIDTH / data.Movement * -1; // Speed left
     }
 
     public void UpdateStopPosition(Vector3 inputPosition)
@@ -374,10 +374,10 @@ public class Undead : CharObject
         float charXPos = GetPos().x;
         float targetXPos = inputTarget.GetPos().x;
         float distanceX = charXPos - targetXPos;
-        float dameRange = this.mData.ATK_Range * 3.88f;
+        float dameRange = this.mData.ATK_Range * GamePlayConst.SLOT_WIDTH;
         // A range of 0 means melee, which hits anything within 3.7 units on x.
         if (
-            (dameRange == 0 && Mathf.Abs(UtilFunctions.DistanceIgnoreYZ(transform.position, inputTarget.GetPos())) < 3.7f)
+            (dameRange == 0 && Mathf.Abs(UtilFunctions.DistanceIgnoreYZ(transform.position, inputTarget.GetPos())) < GamePlayConst.OFFSET_MOTHERTREE_UNDEAD)
             || Mathf.Abs(distanceX) <= dameRange)
         {
             return true;
@@ -391,7 +391,7 @@ public class Undead : CharObject
 
         // Only melee undead that are still away from the tree resume walking, and only when no
         // ground undead that cannot continue is on the field. The undead with ID 6 always resumes.
-        if (this.mData.ATK_Range == 0 && Mathf.Abs(UtilFunctions.DistanceIgnoreYZ(transform.position, ManualSingletonMono<GamePlayController>.Instance.CurrentMotherTree.GetPos())) > 3.7f) // Mother Tree is easy, Our Undead Is Bomb
+        if (this.mData.ATK_Range == 0 && Mathf.Abs(UtilFunctions.DistanceIgnoreYZ(transform.position, ManualSingletonMono<GamePlayController>.Instance.CurrentMotherTree.GetPos())) > GamePlayConst.OFFSET_MOTHERTREE_UNDEAD) // Mother Tree is easy, Our Undead Is Bomb
         {
             if (IsCanContinueMove)
             {

@@ -60,7 +60,7 @@ public class UndeadEffectHandler : BaseEffectHandler
         if (normalAttackEffect != null && attackID == 7)
         {
             var k = Instantiate(normalAttackEffect.gameObject, transform);
-            k.transform.position = new Vector3(k.transform.position.x, k.transform.position.y, -1);
+            k.transform.position = new Vector3(k.transform.position.x, k.transform.position.y, Constant.LAYER_EFFECT_ABOVE_UNDEAD);
             k.SetActive(true);
         }
         if(atkSound != null)
@@ -191,7 +191,7 @@ public class UndeadEffectHandler : BaseEffectHandler
         {
             var dmgDisplay_Instance = PoolManager.SpawnObject(dmgDisplay);
             // z = -9 draws the number in front of the scene.
-            dmgDisplay_Instance.transform.position = new Vector3(transform.position.x, transform.position.y, -9);
+            dmgDisplay_Instance.transform.position = new Vector3(transform.position.x, transform.position.y, Constant.LAYER_DAME);
             dmgDisplay_Instance.transform.localScale = new Vector3(1.7f,1.7f,1);
             dmgDisplay_Instance.SetActive(true);
             dmgDisplay_Instance.GetComponentInChildren<TextMesh>().text = "-" + ((int)dame).ToString();
