@@ -109,12 +109,12 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         }
     }
 
-    private int totalUdeadsKilled = 0;
+    private int totalUndeadsKilled = 0;
     public int GetTotalUndeadsKilled
     {
         get
         {
-            return totalUdeadsKilled;
+            return totalUndeadsKilled;
         }
     }
 
@@ -546,7 +546,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                 }
             }
 
-            totalUdeadsKilled++;
+            totalUndeadsKilled++;
         }
     }
 
@@ -691,7 +691,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         {
             if (item.Value != null)
             {
-                if (item.Value.GetPlaneType == PlantType.Wind)
+                if (item.Value.GetPlantType == PlantType.Wind)
                 {
                     // This is an assignment, so applying the aura again does not stack.
                     item.Value.PlusSpeedPercent = 10;
@@ -713,7 +713,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
     public void AuraAddDameNears(int plantID, float percentDame)
     {
-        var nears = FindNearPlaintsByID(plantID);
+        var nears = FindNearPlantsByID(plantID);
         foreach (var id in nears)
         {
             Plant near = dicPlants.Values.ToList().Find(x => x != null && x.GetID == id);
@@ -727,7 +727,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
     public List<Plant> GetNearPlantsByID(int plantID)
     {
-        var nears = FindNearPlaintsByID(plantID);
+        var nears = FindNearPlantsByID(plantID);
         var result = new List<Plant>();
 
         foreach (var id in nears)
@@ -743,7 +743,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
     public void AuraAddSpeedNears(int plantID, float percentSpeed) // Hero Aura
     {
-        var nears = FindNearPlaintsByID(plantID);
+        var nears = FindNearPlantsByID(plantID);
         foreach (var id in nears)
         {
             Plant near = dicPlants.Values.ToList().Find(x => x != null && x.GetID == id);
@@ -812,7 +812,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
     /// <summary>
     /// If the plant ID is not on the field, slotID stays -1.
     /// </summary>
-    private List<int> FindNearPlaintsByID(int plantID)
+    private List<int> FindNearPlantsByID(int plantID)
     {
         int slotID = -1;
         for (int i = 0; i < dicPlants.Count; i++)
@@ -882,7 +882,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         {
             foreach (var item in dicPlants)
             {
-                if (item.Value != null && item.Value.GetPlaneType == plantType)
+                if (item.Value != null && item.Value.GetPlantType == plantType)
                 {
                     switch (plantType)
                     {
@@ -904,7 +904,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         if (isBuff)
         {
             // When a buff applies, plants of the type that are not in a chain are set back to -10.
-            var reverselists = dicPlants.Values.ToList().FindAll(x => x != null && x.GetPlaneType == plantType);
+            var reverselists = dicPlants.Values.ToList().FindAll(x => x != null && x.GetPlantType == plantType);
             if (reverselists != null && reverselists.Count > 0)
             {
                 if (reverselists.Count > nears.Count)
@@ -941,7 +941,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
     {
         if (i - 1 >= 0 && i - 1 != 3)
         {
-            if (dicPlants[i - 1] == null || dicPlants[i - 1].CurrentStatus == ECharStatus.Lock || dicPlants[i - 1].GetPlaneType != plantType)
+            if (dicPlants[i - 1] == null || dicPlants[i - 1].CurrentStatus == ECharStatus.Lock || dicPlants[i - 1].GetPlantType != plantType)
             {
                 return;
             }
@@ -952,7 +952,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
             if (i - 2 >= 0 && i - 2 != 3)
             {
-                if (dicPlants[i - 2] == null || dicPlants[i - 2].CurrentStatus == ECharStatus.Lock || dicPlants[i - 2].GetPlaneType != plantType)
+                if (dicPlants[i - 2] == null || dicPlants[i - 2].CurrentStatus == ECharStatus.Lock || dicPlants[i - 2].GetPlantType != plantType)
                 {
                     return;
                 }
@@ -963,7 +963,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
                 if (i - 3 >= 0 && i - 3 != 3)
                 {
-                    if (dicPlants[i - 3] == null || dicPlants[i - 3].CurrentStatus == ECharStatus.Lock || dicPlants[i - 3].GetPlaneType != plantType)
+                    if (dicPlants[i - 3] == null || dicPlants[i - 3].CurrentStatus == ECharStatus.Lock || dicPlants[i - 3].GetPlantType != plantType)
                     {
                         return;
                     }
@@ -983,7 +983,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
     {
         if (i + 1 < 8 && i + 1 != 4)
         {
-            if (dicPlants[i + 1] == null || dicPlants[i + 1].CurrentStatus == ECharStatus.Lock || dicPlants[i + 1].GetPlaneType != plantType)
+            if (dicPlants[i + 1] == null || dicPlants[i + 1].CurrentStatus == ECharStatus.Lock || dicPlants[i + 1].GetPlantType != plantType)
             {
                 return;
             }
@@ -994,7 +994,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
             if (i + 2 < 8 && i + 2 != 4)
             {
-                if (dicPlants[i + 2] == null || dicPlants[i + 2].CurrentStatus == ECharStatus.Lock || dicPlants[i + 2].GetPlaneType != plantType)
+                if (dicPlants[i + 2] == null || dicPlants[i + 2].CurrentStatus == ECharStatus.Lock || dicPlants[i + 2].GetPlantType != plantType)
                 {
                     return;
                 }
@@ -1005,7 +1005,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
                 if (i + 3 < 8 && i + 3 != 4)
                 {
-                    if (dicPlants[i + 3] == null || dicPlants[i + 3].CurrentStatus == ECharStatus.Lock || dicPlants[i + 3].GetPlaneType != plantType)
+                    if (dicPlants[i + 3] == null || dicPlants[i + 3].CurrentStatus == ECharStatus.Lock || dicPlants[i + 3].GetPlantType != plantType)
                     {
                         return;
                     }
@@ -1025,7 +1025,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
     {
         if (i + 4 < 8)
         {
-            if (dicPlants[i + 4] == null || dicPlants[i + 4].CurrentStatus == ECharStatus.Lock || dicPlants[i + 4].GetPlaneType != plantType)
+            if (dicPlants[i + 4] == null || dicPlants[i + 4].CurrentStatus == ECharStatus.Lock || dicPlants[i + 4].GetPlantType != plantType)
             {
                 return;
             }
@@ -1043,7 +1043,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
     {
         if (i - 4 >= 0)
         {
-            if (dicPlants[i - 4] == null || dicPlants[i - 4].CurrentStatus == ECharStatus.Lock || dicPlants[i - 4].GetPlaneType != plantType)
+            if (dicPlants[i - 4] == null || dicPlants[i - 4].CurrentStatus == ECharStatus.Lock || dicPlants[i - 4].GetPlantType != plantType)
             {
                 return;
             }
@@ -1107,7 +1107,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                 {
                     item.Value.PlusDamePercent = percent;
                 }
-                else if (item.Value.GetPlaneType == plantType)
+                else if (item.Value.GetPlantType == plantType)
                 {
                     item.Value.PlusDamePercent = percent;
                 }
@@ -1237,7 +1237,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                 {
                     currEnergy -= selected.GetUpgradeCost;
                     gameplayUI.SetUIEnergy(currEnergy, -selected.GetUpgradeCost);
-                    selected.PlusDamePercent = selected.GetUpgeadeDame > 0 ? selected.GetUpgeadeDame : 0;
+                    selected.PlusDamePercent = selected.GetUpgradeDame > 0 ? selected.GetUpgradeDame : 0;
                     selected.UpgradeSkill();
                 }
                 else if (currEnergy < selected.GetUpgradeCost)
@@ -1257,7 +1257,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                 {
                     currEnergy -= selected.GetUpgradeCost;
                     gameplayUI.SetUIEnergy(currEnergy, -selected.GetUpgradeCost);
-                    selected.PlusDamePercent = selected.GetUpgeadeDame > 0 ? selected.GetUpgeadeDame : 0;
+                    selected.PlusDamePercent = selected.GetUpgradeDame > 0 ? selected.GetUpgradeDame : 0;
                     selected.UpgradeSkill();
                 }
                 else if (currEnergy < selected.GetUpgradeCost)
@@ -1292,7 +1292,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
             wave = 100;
         }
         var waveData = AvConfigManager.configLockTile.GetItem(wave);
-        int newNumber = 0;
+        int lockCount = 0;
 
         if (waveData != null)
         {
@@ -1306,40 +1306,40 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
 
             if (lockRandom < max1)
             {
-                newNumber = 0;
+                lockCount = 0;
             }
             else if (lockRandom < max2)
             {
-                newNumber = 1;
+                lockCount = 1;
             }
             else if (lockRandom < max3)
             {
-                newNumber = 2;
+                lockCount = 2;
             }
             else if (lockRandom < max4)
             {
-                newNumber = 3;
+                lockCount = 3;
             }
             else if (lockRandom < max5)
             {
-                newNumber = 4;
+                lockCount = 4;
             }
             else if (lockRandom < max6)
             {
-                newNumber = 5;
+                lockCount = 5;
             }
-            Debug.Log("Marlo: " + wave + " $ " + newNumber);
-            if (newNumber > 0)
+            Debug.Log("Marlo: " + wave + " $ " + lockCount);
+            if (lockCount > 0)
             {
-                // Drawing without replacement guarantees distinct tiles, so newNumber locks always
-                // hit newNumber different slots.
-                List<int> tmpPlants = new List<int> { 0, 1, 2, 3, 4, 5, 6, 7 };
-                for (int i = 0; i < newNumber; i++)
+                // Drawing without replacement guarantees distinct tiles, so lockCount locks always
+                // hit lockCount different slots.
+                List<int> tmpSlots = new List<int> { 0, 1, 2, 3, 4, 5, 6, 7 };
+                for (int i = 0; i < lockCount; i++)
                 {
-                    var randomIndex = UnityEngine.Random.Range(0, tmpPlants.Count);
-                    var index = tmpPlants[randomIndex];
+                    var randomIndex = UnityEngine.Random.Range(0, tmpSlots.Count);
+                    var index = tmpSlots[randomIndex];
 
-                    tmpPlants.Remove(index);
+                    tmpSlots.Remove(index);
                     // Tiles lock regardless of occupancy. A plant summoned onto a locked tile
                     // later becomes locked in SummonPlant.
                     plantLayout.SetLock(index, true, true);

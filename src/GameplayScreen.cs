@@ -91,7 +91,7 @@ public class GameplayScreen : SingletonMono<GameplayScreen> {
 	[SerializeField]
 	private PlantPanelInfo			info;
 	
-	private GameObject				plaintInfoObject;
+	private GameObject				plantInfoObject;
 
 	[SerializeField]
 	private Transform				plantInfoContainer;
@@ -555,16 +555,16 @@ public class GameplayScreen : SingletonMono<GameplayScreen> {
 		info.ShowInfo(plantID);
 		
 		// Only one plant preview is kept; the old one is replaced.
-		if (plaintInfoObject != null) {
-			Destroy(plaintInfoObject);
+		if (plantInfoObject != null) {
+			Destroy(plantInfoObject);
 		}
 		
 		var spineGraphicPrefab = GameObjectUtils.LoadPrefab(Constant.PATH_INVENTORY_PLANT + plantID).GetComponentInChildren<Spine.Unity.SkeletonGraphic>();
 		
-		var plaintInfoGO = Instantiate(spineGraphicPrefab.gameObject, plantInfoContainer);
-		plaintInfoGO.transform.localScale = new Vector3(2f, 2f, 1f);
+		var plantInfoGO = Instantiate(spineGraphicPrefab.gameObject, plantInfoContainer);
+		plantInfoGO.transform.localScale = new Vector3(2f, 2f, 1f);
 		
-		plaintInfoObject = plaintInfoGO;
+		plantInfoObject = plantInfoGO;
 	}
 
 }

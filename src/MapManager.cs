@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Owns the garden shown on the home screen. Slot index i in the saved plant list maps to
-/// plantLayout.slots[i] and to key i in _dicPlanstInMap.
+/// plantLayout.slots[i] and to key i in _dicPlantsInMap.
 /// </summary>
 public class MapManager : MonoBehaviour
 {
@@ -15,7 +15,7 @@ public class MapManager : MonoBehaviour
     private Transform motherContainer;
     private SlotLayout plantLayout;
     private MapInfoData gameMapData;
-    private Dictionary<int, GameObject> _dicPlanstInMap;
+    private Dictionary<int, GameObject> _dicPlantsInMap;
 
     [SerializeField]
     private bool isInitMotherTree = true;
@@ -25,7 +25,7 @@ public class MapManager : MonoBehaviour
     private void Awake()
     {
         plantLayout = plantContainer.GetComponent<SlotLayout>();
-        _dicPlanstInMap = new Dictionary<int, GameObject>();
+        _dicPlantsInMap = new Dictionary<int, GameObject>();
         // This holds the loaded map object itself, so swaps and changes edit it in memory. A swap
         // writes it back to disk at once; a change waits for the inventory's Save.
         gameMapData = SaveDataManager.Instance.GetMap();
@@ -80,7 +80,7 @@ public class MapManager : MonoBehaviour
             plantObj.GetComponent<Spine.Unity.SkeletonAnimation>().timeScale = 1f;
             // Add throws if a key repeats. That cannot happen on the first call, because each
             // index is used once.
-            _dicPlanstInMap.Add(i, plantObj);
+            _dicPlantsInMap.Add(i, plantObj);
         }
     }
 
@@ -108,9 +108,9 @@ public class MapManager : MonoBehaviour
         var newPlant = Instantiate(prefab, this.plantContainer);
         newPlant.transform.position = plantLayout.slots[slotID].position;
         newPlant.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
-        _dicPlanstInMap.TryGetValue(slotID, out var oldPlant);
+        _dicPlantsInMap.TryGetValue(slotID, out var oldPlant);
         Destroy(oldPlant);
-        _dicPlanstInMap[slotID] = newPlant;
+        _dicPlantsInMap[slotID] = newPlant;
         
         gameMapData.listPlants[slotID] = newPlantID;
         return true;
@@ -127,8 +127,8 @@ public class MapManager : MonoBehaviour
         gameMapData.listPlants[A_SlotID] = B_ID;
         gameMapData.listPlants[B_SlotID] = A_ID;
         
-        _dicPlanstInMap.TryGetValue(A_SlotID, out var A_Tr);
-        _dicPlanstInMap.TryGetValue(B_SlotID, out var B_Tr);
+        _dicPlantsInMap.TryGetValue(A_SlotID, out var A_Tr);
+        _dicPlantsInMap.TryGetValue(B_SlotID, out var B_Tr);
 
         // Each plant moves to the other's slot.
         var A_Pos = plantLayout.slots[A_SlotID].position;
@@ -139,8 +139,8 @@ public class MapManager : MonoBehaviour
 
         // Keys are slot ids, so the objects are exchanged in the dictionary while the 0.3 s moves
         // run.
-        _dicPlanstInMap[A_SlotID] = B_Tr;
-        _dicPlanstInMap[B_SlotID] = A_Tr;
+        _dicPlantsInMap[A_SlotID] = B_Tr;
+        _dicPlantsInMap[B_SlotID] = A_Tr;
         SaveDataManager.Instance.SaveMap(gameMapData);
     }
 

@@ -161,11 +161,11 @@ public class MotherTree : CharObject
         if (result.Count > 0)
         {
             // Keeps only the single nearest undead by x distance; ties keep the later one.
-            Undead g = result.Aggregate((x, y) => Mathf.Abs(x.GetPos().x - GetPos().x - 0) < Mathf.Abs(y.GetPos().x - GetPos().x - 0) ? x : y);
+            Undead nearest = result.Aggregate((x, y) => Mathf.Abs(x.GetPos().x - GetPos().x - 0) < Mathf.Abs(y.GetPos().x - GetPos().x - 0) ? x : y);
             result.Clear();
-            if (null != g)
+            if (null != nearest)
             {
-                result.Add(g);
+                result.Add(nearest);
             }
         }
 

@@ -13,7 +13,7 @@ public class Plant : CharObject
     private ConfigPlant_Normal_ATKItem_Parse mNormalATKData;
     private ConfigPlant_Aura_DefineItem mAuraData;
     private ConfigPlant_Skill_DefineItem mSkillData;
-    private int slowDownNonus;
+    private int slowDownBonus;
     private float buffSameUnit;
     private List<Undead> targets;
     
@@ -21,7 +21,7 @@ public class Plant : CharObject
     {
         get => mData.UpgradeCost;
     }
-    public int GetUpgeadeDame
+    public int GetUpgradeDame
     {
         get => mNormalATKData.UpgradeDame;
     }
@@ -34,15 +34,15 @@ public class Plant : CharObject
                 // A second positive value is ignored while a slow bonus is active, so overlapping
                 // sources never stack; the bonus must be cleared with zero before a new value
                 // takes effect.
-                if (slowDownNonus > 0)
+                if (slowDownBonus > 0)
                     return;
-                slowDownNonus = value;
+                slowDownBonus = value;
                 if(IsEffectValid)
                     (effectHandler as PlantEffectHandler).BuffSameUnit(true);
             }
-            else if (slowDownNonus > 0)
+            else if (slowDownBonus > 0)
             {
-                slowDownNonus = 0;
+                slowDownBonus = 0;
                 if (IsEffectValid)
                     (effectHandler as PlantEffectHandler).BuffSameUnit(false);
             }
@@ -56,7 +56,7 @@ public class Plant : CharObject
     {
         get => mData.Name;
     }
-    public PlantType GetPlaneType
+    public PlantType GetPlantType
     {
         get => mData.Unit_P;
     } 
@@ -269,7 +269,7 @@ public class Plant : CharObject
                 foreach (var tg in this.targets)
                 {
                     if(!tg.HideFromPlantAttack)
-                        PlayFXATK(tg, new DameData { dame = Dame, dir = mNormalATKData.Direction, isTransArmor = mNormalATKData.TransArmor }, 50 + slowDownNonus, 3F);
+                        PlayFXATK(tg, new DameData { dame = Dame, dir = mNormalATKData.Direction, isTransArmor = mNormalATKData.TransArmor }, 50 + slowDownBonus, 3F);
                 }
                 break;
             //bắn 1 đường dọc phía trước
@@ -336,9 +336,9 @@ public class Plant : CharObject
             case ATK_Type.Single:
                 // Picks the undead horizontally closest to the plant; when two are equally close,
                 // the later one in the list wins.
-                var u1 = tgs.Aggregate((x, y) => Mathf.Abs((x.GetPos().x - GetPos().x)-0) < Mathf.Abs((y.GetPos().x - GetPos().x)-0) ? x : y);
-                if(u1 != null)
-                    result.Add(u1);
+                var nearest = tgs.Aggregate((x, y) => Mathf.Abs((x.GetPos().x - GetPos().x)-0) < Mathf.Abs((y.GetPos().x - GetPos().x)-0) ? x : y);
+                if(nearest != null)
+                    result.Add(nearest);
                 break;
             case ATK_Type.Full:
                 result = tgs;

@@ -252,9 +252,9 @@ public class PlantEffectHandler : BaseEffectHandler
                     float buffAmount = 50f + skillLevel * 5f;
                     ManualSingletonMono<GamePlayController>.Instance.AuraAddDameNears(currentPlant.GetID, buffAmount);
 
-                    List<Plant> plantsBuffted = ManualSingletonMono<GamePlayController>.Instance.GetNearPlantsByID(currentPlant.GetID);
+                    List<Plant> plantsBuffed = ManualSingletonMono<GamePlayController>.Instance.GetNearPlantsByID(currentPlant.GetID);
                     
-                    foreach (Plant plant in plantsBuffted)
+                    foreach (Plant plant in plantsBuffed)
                     {
                         GameObject buffFX = Instantiate(skillEffect_Disposable, plant.transform.position, Quaternion.identity, transform);
                         buffFX.gameObject.SetActive(true);
@@ -317,7 +317,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     // make mother tree move faster or not
                     int moveFastMotherTree = UnityEngine.Random.Range(0, 2) == 1 ? 1 : 0;
 
-                    int moveSlowPlantID = UnityEngine.Random.Range(0, ManualSingletonMono<GamePlayController>.Instance.DicPlants.Count);
+                    int fastPlantSlotID = UnityEngine.Random.Range(0, ManualSingletonMono<GamePlayController>.Instance.DicPlants.Count);
 
                     //move mother tree faster
                     if (moveFastMotherTree == 1)
@@ -328,13 +328,13 @@ public class PlantEffectHandler : BaseEffectHandler
 
                         ManualSingletonMono<GamePlayController>.Instance.SkillAddMotherTreeSpeed(buffAmount, 15f);
                     }
-                    else if (ManualSingletonMono<GamePlayController>.Instance.DicPlants.ContainsKey(moveSlowPlantID) && null != ManualSingletonMono<GamePlayController>.Instance.DicPlants[moveSlowPlantID])
+                    else if (ManualSingletonMono<GamePlayController>.Instance.DicPlants.ContainsKey(fastPlantSlotID) && null != ManualSingletonMono<GamePlayController>.Instance.DicPlants[fastPlantSlotID])
                     {
-                        //move plants slower
+                        //move plants faster
                         GameObject fxTemp = Instantiate<GameObject>(skillEffect_Disposable, transform);
-                        fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, ManualSingletonMono<GamePlayController>.Instance.DicPlants[moveSlowPlantID].gameObject);
+                        fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, ManualSingletonMono<GamePlayController>.Instance.DicPlants[fastPlantSlotID].gameObject);
                         fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
-                        ManualSingletonMono<GamePlayController>.Instance.SkillAddSpeed(ManualSingletonMono<GamePlayController>.Instance.DicPlants[moveSlowPlantID].GetID, buffAmount, 15f);
+                        ManualSingletonMono<GamePlayController>.Instance.SkillAddSpeed(ManualSingletonMono<GamePlayController>.Instance.DicPlants[fastPlantSlotID].GetID, buffAmount, 15f);
                     }
                 }
 
@@ -479,9 +479,9 @@ public class PlantEffectHandler : BaseEffectHandler
                 cocoon.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                 cocoon.SetActive(true);
                 // Picks a random active undead; the skill waits above while there is none.
-                Undead mummyTemp = ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads[UnityEngine.Random.Range(0, ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads.Count)];
+                Undead randomUndead = ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads[UnityEngine.Random.Range(0, ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads.Count)];
                 // The argument 250 is passed to SetUpElectricOrb together with the skill level.
-                cocoon.GetComponent<ElectricOrb>().SetUpElectricOrb(mummyTemp, 250, skillLevel);
+                cocoon.GetComponent<ElectricOrb>().SetUpElectricOrb(randomUndead, 250, skillLevel);
 
                 break;
             case (int)PlantSkillType.BeBeEmTrongLangTham:
@@ -521,28 +521,28 @@ public class PlantEffectHandler : BaseEffectHandler
                 UtilFunctions.WaitForSecond(1.0f, gameObject, () =>
                 {
                     //Take the undead with lowest HP
-                    Undead longestLiveUndead = _undeadInRange[0];
+                    Undead weakestUndead = _undeadInRange[0];
                     foreach (Undead undeadTemp in _undeadInRange)
                     {
-                        if (undeadTemp.CurrentHP < longestLiveUndead.CurrentHP)
+                        if (undeadTemp.CurrentHP < weakestUndead.CurrentHP)
                         {
-                            longestLiveUndead = undeadTemp;
+                            weakestUndead = undeadTemp;
                         }
                     }
 
                     GameObject fxTemp = Instantiate<GameObject>(skillEffect_Disposable, transform);
-                    fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, longestLiveUndead.gameObject);
+                    fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, weakestUndead.gameObject);
                     fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
 
                     _undeadInRange.Clear();
-                    _undeadInRange.Add(longestLiveUndead);
+                    _undeadInRange.Add(weakestUndead);
                     // Gathers undead within 3.88 units of that target. The target is already in the
                     // list, so this loop skips it and it gets one roll.
                     float range = GamePlayConst.SLOT_WIDTH;
-                    //add undead in range of longest live undead
+                    //add undead in range of weakest undead
                     foreach (Undead undeadTemp in _currentUndeadList)
                     {
-                        if (undeadTemp != longestLiveUndead && UtilFunctions.DistanceIgnoreZ(longestLiveUndead.GetPos(), undeadTemp.GetPos()) <= range)
+                        if (undeadTemp != weakestUndead && UtilFunctions.DistanceIgnoreZ(weakestUndead.GetPos(), undeadTemp.GetPos()) <= range)
                         {
                             _undeadInRange.Add(undeadTemp);
                         }

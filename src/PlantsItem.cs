@@ -82,10 +82,10 @@ public class PlantItem : ItemBase
         dragItem = Instantiate(gameObject.transform.GetChild(0), this.transform.parent.parent.parent.parent).transform;
         dragItem.transform.localScale = new Vector3(1.8f,1.8f,1.8f);
         dragItem.position = pos;
-        var t = dragItem.GetComponent<SkeletonGraphic>();
-        var color = t.color;
+        var skeleton = dragItem.GetComponent<SkeletonGraphic>();
+        var color = skeleton.color;
         color.a = 0.7f;
-        t.color = color;
+        skeleton.color = color;
     }
 
     public override void OnEndDrag(Vector3 pos)

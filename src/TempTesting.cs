@@ -20,10 +20,10 @@ public class TempTesting : MonoBehaviour
         // load all configs
         Singleton<AvConfigManager>.Instance.LoadAll();
 
-        StartCoroutine(AttackEvery2Sec());
+        StartCoroutine(InitAfterOneSecond());
     }
 
-    IEnumerator AttackEvery2Sec()
+    IEnumerator InitAfterOneSecond()
     {
         // Plants are initialised one second after start, and Update does nothing until canUpdate
         // is set.

@@ -251,7 +251,7 @@ public class Undead : CharObject
 
         // Skip update based on character status
         if (isBlockingCharAction || isDead) return;
-        this.CheckIsCanContinueMOve();
+        this.CheckIsCanContinueMove();
         if (ECharStatus.Moving != this.CurrentStatus) return;
 
         // Flying types re-enter Moving here instead of Idle, so they never settle into Idle
@@ -385,7 +385,7 @@ public class Undead : CharObject
         return false;
     }
 
-    public void CheckIsCanContinueMOve()
+    public void CheckIsCanContinueMove()
     {
         if (this.CurrentStatus != ECharStatus.Idle) return;
 

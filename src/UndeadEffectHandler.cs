@@ -39,29 +39,29 @@ public class UndeadEffectHandler : BaseEffectHandler
                 foreach (DisposableEffect effect in normalAttactEffect_Disposable)
                 {
 
-                    var k = Instantiate(effect, transform).GetComponent<DisposableEffect>();
-                    k.StartEffect(normalAttackEffectDuration, target, dameData);
+                    var effectTemp = Instantiate(effect, transform).GetComponent<DisposableEffect>();
+                    effectTemp.StartEffect(normalAttackEffectDuration, target, dameData);
                     // Reparented after StartEffect so the effect outlives this unit; it is first
                     // spawned under this transform to take its position.
-                    k.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
+                    effectTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                     // Placed half a unit in front of the target on z so it draws over it.
-                    k.transform.position = new Vector3(k.transform.position.x, k.transform.position.y, target.transform.position.z - 0.5f);
+                    effectTemp.transform.position = new Vector3(effectTemp.transform.position.x, effectTemp.transform.position.y, target.transform.position.z - 0.5f);
                 }
             }
             else
             {
-                var k = Instantiate(normalAttactEffect_Disposable[0], transform).GetComponent<DisposableEffect>();
-                k.StartEffect(normalAttackEffectDuration, target, dameData);
-                k.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
-                k.transform.position = new Vector3(k.transform.position.x, k.transform.position.y, target.transform.position.z - 0.5f);
+                var effectTemp = Instantiate(normalAttactEffect_Disposable[0], transform).GetComponent<DisposableEffect>();
+                effectTemp.StartEffect(normalAttackEffectDuration, target, dameData);
+                effectTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
+                effectTemp.transform.position = new Vector3(effectTemp.transform.position.x, effectTemp.transform.position.y, target.transform.position.z - 0.5f);
             }
         }
         // Only attack ID 7 uses the non-disposable effect, pinned at z = -1.
         if (normalAttackEffect != null && attackID == 7)
         {
-            var k = Instantiate(normalAttackEffect.gameObject, transform);
-            k.transform.position = new Vector3(k.transform.position.x, k.transform.position.y, Constant.LAYER_EFFECT_ABOVE_UNDEAD);
-            k.SetActive(true);
+            var effectTemp = Instantiate(normalAttackEffect.gameObject, transform);
+            effectTemp.transform.position = new Vector3(effectTemp.transform.position.x, effectTemp.transform.position.y, Constant.LAYER_EFFECT_ABOVE_UNDEAD);
+            effectTemp.SetActive(true);
         }
         if(atkSound != null)
         {
@@ -184,10 +184,10 @@ public class UndeadEffectHandler : BaseEffectHandler
 
     public override void PlayRecievedNormalAttackEffect(float dame)
     {
-        var k = GetComponentInParent<Undead>();
+        var undead = GetComponentInParent<Undead>();
         // Numbers show only while this undead is still in the active list.
-        if (k != null &&
-            ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads.Find(x => x.GetID == k.GetID))
+        if (undead != null &&
+            ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads.Find(x => x.GetID == undead.GetID))
         {
             var dmgDisplay_Instance = PoolManager.SpawnObject(dmgDisplay);
             // z = -9 draws the number in front of the scene.
@@ -204,13 +204,13 @@ public class UndeadEffectHandler : BaseEffectHandler
     }
     public void PlayReceivedHealEffect(float healAmount)
     {
-        var k = Instantiate(healDisplay, transform);
-        k.transform.localPosition = new Vector3(0,0, -1);
-        k.SetActive(true);
-        k.GetComponentInChildren<TextMesh>().text =  "+" + ((int)healAmount).ToString();
-        Destroy(k, 2f);
+        var healDisplay_Instance = Instantiate(healDisplay, transform);
+        healDisplay_Instance.transform.localPosition = new Vector3(0,0, -1);
+        healDisplay_Instance.SetActive(true);
+        healDisplay_Instance.GetComponentInChildren<TextMesh>().text =  "+" + ((int)healAmount).ToString();
+        Destroy(healDisplay_Instance, 2f);
         // Detached so the number stays put as the unit moves; destroyed after 2 s.
-        k.transform.SetParent(ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder);
+        healDisplay_Instance.transform.SetParent(ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder);
     }
 
     public override void PlayRecievedSkillAttackEffect(float dame, EDebuff inputDebuff)

@@ -260,7 +260,7 @@ public class MatchTests : LoggedTest
         foreach (var plant in Plants())
         {
             float dame = AvConfigManager.configPlantNormalATK.GetItem(AvConfigManager.configPlants.GetItem(plant.GetID).Normal_ATK_ID).Dame;
-            Assert.Equal(plant.GetPlaneType == PlantType.Fire ? dame * 1.2f : dame, (float)Field(plant, "Dame"), 3);
+            Assert.Equal(plant.GetPlantType == PlantType.Fire ? dame * 1.2f : dame, (float)Field(plant, "Dame"), 3);
         }
     }
 
