@@ -181,7 +181,7 @@ public class ConfigPlant_Aura_Define : GConfigDataTable<ConfigPlant_Aura_DefineI
     }
     public ConfigPlant_Aura_DefineItem GetItem(int ID)
     {
-        return (ConfigPlant_Aura_DefineItem) FindRecordByIndex("ID", ID);
+        return FindRecordByIndex("ID", ID);
     } 
     public List<ConfigPlant_Aura_DefineItem> GetAllItem()
     {
@@ -230,8 +230,8 @@ public class ConfigPlant_Normal_ATKItem_Parse
     /// </summary>
     public void Parse(string dir, string type,string trans)
     {
-        if (!Enum.TryParse(dir, out Direction)) {}
-        if (!Enum.TryParse(type, out Type)) {}
+        Enum.TryParse(dir, out Direction);
+        Enum.TryParse(type, out Type);
         if (trans.ToLower().Equals("yes"))
         {
             TransArmor = true;
@@ -259,7 +259,7 @@ public class ConfigPlant_Normal_ATK : GConfigDataTable<ConfigPlant_Normal_ATKIte
     /// </summary>
     public ConfigPlant_Normal_ATKItem_Parse GetItem(int ID)
     {
-        var data= (ConfigPlant_Normal_ATKItem) FindRecordByIndex("ID", ID);
+        var data= FindRecordByIndex("ID", ID);
         if (data != null)
         {
             var dataRet = new ConfigPlant_Normal_ATKItem_Parse()
@@ -309,7 +309,7 @@ public class ConfigPlant_Skill_Define : GConfigDataTable<ConfigPlant_Skill_Defin
     }
     public ConfigPlant_Skill_DefineItem GetItem(int ID)
     {
-        return (ConfigPlant_Skill_DefineItem) FindRecordByIndex("ID", ID);
+        return FindRecordByIndex("ID", ID);
     } 
     public List<ConfigPlant_Skill_DefineItem> GetAllItem()
     {
@@ -345,7 +345,7 @@ public class ConfigPlantItem_Parse:ConfigPlantItem
         Aura_ID = data.Aura_ID;
         Skill_ID = data.Skill_ID;
         Normal_ATK_ID = data.Normal_ATK_ID;
-        if (!Enum.TryParse(data.Unit, out Unit_P)) {}
+        Enum.TryParse(data.Unit, out Unit_P);
         UpgradeCost = data.UpgradeCost;
     }
 }
@@ -364,7 +364,7 @@ public class ConfigPlants : GConfigDataTable<ConfigPlantItem>
     /// </summary>
     public ConfigPlantItem_Parse GetItem(int ID)
     {
-        var data=(ConfigPlantItem) FindRecordByIndex("ID", ID);
+        var data=FindRecordByIndex("ID", ID);
         if (data != null)
             return new ConfigPlantItem_Parse(data);
         return null;
@@ -410,7 +410,7 @@ public class ConfigMotherTrees : GConfigDataTable<ConfigMotherTreeItem>
     }
     public ConfigMotherTreeItem GetItem(int ID)
     {
-        return (ConfigMotherTreeItem) FindRecordByIndex("ID", ID);
+        return FindRecordByIndex("ID", ID);
     } 
     public List<ConfigMotherTreeItem> GetAllItem()
     {
@@ -436,7 +436,7 @@ public class ConfigBuffUnitItem_Parse:ConfigBuffUnitItem
     {
         ID = data.ID;
         // Unit_P stays at PlantType's zero value when Unit is not an exact member name.
-        if (!Enum.TryParse(data.Unit, out Unit_P)) {}
+        Enum.TryParse(data.Unit, out Unit_P);
         Effect = data.Effect;
     }
 }
@@ -455,7 +455,7 @@ public class ConfigBuffUnit : GConfigDataTable<ConfigBuffUnitItem>
     /// </summary>
     public ConfigBuffUnitItem_Parse GetItem(int ID)
     {
-        var data=(ConfigBuffUnitItem) FindRecordByIndex("ID", ID);
+        var data=FindRecordByIndex("ID", ID);
         if (data != null)
             return new ConfigBuffUnitItem_Parse(data);
         return null;
@@ -497,7 +497,7 @@ public class ConfigString:GConfigDataTable<ConfigStringItem>
 
     public ConfigStringItem GetStringItem(string ID)
     {
-        return (ConfigStringItem) FindRecordByIndex("ID", ID);
+        return FindRecordByIndex("ID", ID);
     } 
     
     public List<ConfigStringItem> GetAllStringItem()
@@ -538,7 +538,7 @@ public class ConfigLockTile : GConfigDataTable<ConfigLockTileItem>
     
     public ConfigLockTileItem GetItem(int ID)
     {
-        return (ConfigLockTileItem) FindRecordByIndex("Wave", ID);
+        return FindRecordByIndex("Wave", ID);
     } 
     
     

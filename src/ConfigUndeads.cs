@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// Copy of a record with the text fields Type and DEF_MOD also parsed into enums.
 /// </summary>
@@ -45,7 +47,7 @@ this.RebuildIndexField<int>("ID");
 public ConfigUndeadItem_Parse GetItem(int ID)
 {
 // Looks up through the ID index built in OnDataLoaded, so the table must be loaded first.
-ConfigUndeadItem record = this.FindRecordByIndex<int>("ID", ID);
+ConfigUndeadItem record = this.FindRecordByIndex("ID", ID);
 if (record != null)
 {
 // Each call returns a new parsed copy, so changing it does not touch the table.
@@ -54,10 +56,10 @@ return new ConfigUndeadItem_Parse(record);
 return null;
 }
 
-public System.Collections.Generic.List<ConfigUndeadItem_Parse> GetAllItems()
+public List<ConfigUndeadItem_Parse> GetAllItems()
 {
-System.Collections.Generic.List<ConfigUndeadItem_Parse> list_undead = new System.Collections.Generic.List<ConfigUndeadItem_Parse>();
-foreach (ConfigUndeadItem undead in records.ToArray())
+List<ConfigUndeadItem_Parse> list_undead = new List<ConfigUndeadItem_Parse>();
+foreach (ConfigUndeadItem undead in records)
 {
 list_undead.Add(new ConfigUndeadItem_Parse(undead));
 }

@@ -67,7 +67,7 @@ public class ConfigUndeadsPosition : GConfigDataTable<ConfigUndeadsPositionItem>
 	
 	public ConfigUndeadsPositionItem_Parse GetItem(int ID)
 	{
-		ConfigUndeadsPositionItem record = this.FindRecordByIndex<int>("ID", ID);
+		ConfigUndeadsPositionItem record = this.FindRecordByIndex("ID", ID);
 		if(record!=null)
 		{
 			return new ConfigUndeadsPositionItem_Parse(record);

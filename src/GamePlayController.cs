@@ -181,11 +181,9 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         // (12.5/13).
         mGameObject.transform.localPosition = new Vector3(mPos.x, mPos.y, Constant.LAYER_MOTHERTREE);
 
-        MotherTree mMotherTree = mGameObject.GetComponent<MotherTree>();
+        mMotherTree = mGameObject.GetComponent<MotherTree>();
         ConfigMotherTreeItem motherTreeConfig = AvConfigManager.configMotherTrees.GetItem(gameMapData.MotherID);
         mMotherTree.Init(this, motherTreeConfig, CharObjectType.MotherTree);
-
-        this.mMotherTree = mMotherTree;
     }
 
     private void InitUndeads()
@@ -443,7 +441,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
         var newUndeads = RandomUndeads(GamePlayConst.DEFAULT_UNDEAD_COUNT);
         Debug.Log("ON START NEW WAVE!!! " + currentWave);
 
-        if ((CurrentWave) % 5 == 0)
+        if (CurrentWave % 5 == 0)
         {
             StartCoroutine(StartNewWave(newUndeads));
         }
@@ -1497,7 +1495,7 @@ public class GamePlayController : ManualSingletonMono<GamePlayController>
                 return;
             }
 
-            Vector2 touchPos = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector2 touchPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             LayerMask mask = LayerMask.GetMask("MotherTree");
             // Zero direction with a layer mask is a point query against the tree's collider.
             RaycastHit2D hit = Physics2D.Raycast(touchPos, Vector2.zero, 100, mask);

@@ -561,10 +561,8 @@ public class GameplayScreen : SingletonMono<GameplayScreen> {
 		
 		var spineGraphicPrefab = GameObjectUtils.LoadPrefab(Constant.PATH_INVENTORY_PLANT + plantID).GetComponentInChildren<Spine.Unity.SkeletonGraphic>();
 		
-		var plantInfoGO = Instantiate(spineGraphicPrefab.gameObject, plantInfoContainer);
-		plantInfoGO.transform.localScale = new Vector3(2f, 2f, 1f);
-		
-		plantInfoObject = plantInfoGO;
+		plantInfoObject = Instantiate(spineGraphicPrefab.gameObject, plantInfoContainer);
+		plantInfoObject.transform.localScale = new Vector3(2f, 2f, 1f);
 	}
 
 }

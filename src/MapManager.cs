@@ -95,7 +95,7 @@ public class MapManager : MonoBehaviour
         {
             Debug.Log("InitPlants!!! Invalid prefab path: MotherTree_Home/" + gameMapData.MotherID);
         }
-        var motherObj = Instantiate(prefab, this.motherContainer);
+        Instantiate(prefab, this.motherContainer);
     }
 
     /// <summary>

@@ -161,7 +161,7 @@ public class MotherTree : CharObject
         if (result.Count > 0)
         {
             // Keeps only the single nearest undead by x distance; ties keep the later one.
-            Undead nearest = result.Aggregate((x, y) => Mathf.Abs(x.GetPos().x - GetPos().x - 0) < Mathf.Abs(y.GetPos().x - GetPos().x - 0) ? x : y);
+            Undead nearest = result.Aggregate((x, y) => Mathf.Abs(x.GetPos().x - GetPos().x) < Mathf.Abs(y.GetPos().x - GetPos().x) ? x : y);
             result.Clear();
             if (null != nearest)
             {
@@ -242,7 +242,7 @@ public class MotherTree : CharObject
 
             // Animation speed follows the ratio of default to current cooldown: going from 2 s to
             // 1 s plays at double speed.
-            spineAnim.timeScale = (defaultCountDownReset / CountDownReset);
+            spineAnim.timeScale = defaultCountDownReset / CountDownReset;
         }
     }
 

@@ -31,7 +31,7 @@ public class MotherTreeEffectHandler : BaseEffectHandler
 			// no damage data.
 			if (attackID == 2)
 			{
-				var _effect = Instantiate(normalAttactEffect_Disposable[0], transform).GetComponent<DisposableEffect>();
+				var _effect = Instantiate(normalAttactEffect_Disposable[0], transform);
 				var _pos = GamePlayController.Instance.UndeadSlotPosition(1);
 				_pos.z = 5;
 				_effect.StartEffectWithoutDmgData(normalAttackEffectDuration, _pos);
@@ -44,7 +44,7 @@ public class MotherTreeEffectHandler : BaseEffectHandler
 				// damage data.
 				for (int i = 0; i < normalAttactEffect_Disposable.Count; i++)
 				{
-					var _effect = Instantiate(normalAttactEffect_Disposable[i], transform).GetComponent<DisposableEffect>();
+					var _effect = Instantiate(normalAttactEffect_Disposable[i], transform);
 					_effect.StartEffect(normalAttackEffectDuration, target, dameData);
 					// Reparenting after the effect starts keeps the spawn point at this tree but
 					// lets the effect outlive it.
@@ -53,7 +53,7 @@ public class MotherTreeEffectHandler : BaseEffectHandler
 			}
 			else
 			{
-				var _effect = Instantiate(normalAttactEffect_Disposable[0], transform).GetComponent<DisposableEffect>();
+				var _effect = Instantiate(normalAttactEffect_Disposable[0], transform);
 				_effect.StartEffect(normalAttackEffectDuration, target, dameData);
 				_effect.transform.parent = GamePlayController.Instance.InstantiateObjHolder;
 

@@ -100,7 +100,7 @@ public class Plant : CharObject
                 buffSameUnit = value;
                 // Cuts the cooldown by a percentage of its current value, so buffs compound: 2s
                 // with 20% becomes 1.6s, and another 20% gives 1.28s.
-                CountDownReset -= (value) * CountDownReset / 100;
+                CountDownReset -= value * CountDownReset / 100;
                 if (IsEffectValid)
                     (effectHandler as PlantEffectHandler).BuffSameUnit(true);
             }
@@ -120,7 +120,7 @@ public class Plant : CharObject
         {
             // Percentage cut of the current cooldown, then the timer restarts at the new length so
             // the change applies at once.
-            CountDownReset -= (value) * CountDownReset / 100;
+            CountDownReset -= value * CountDownReset / 100;
             Debug.Log("Countdown reset: " + CountDownReset);
             CountDown = CountDownReset;
         }
@@ -204,7 +204,7 @@ public class Plant : CharObject
             case 2:
                 // Flat 20% of base damage. Each call adds it again, so calling this more than once
                 // stacks the bonus.
-                Dame += (20) * defaultDame / 100;
+                Dame += 20 * defaultDame / 100;
                 break;
             case 8:
                 gameControl.AuraAddSpeedWind();
@@ -213,7 +213,7 @@ public class Plant : CharObject
                 gameControl.AuraAddSpeedNears(mData.ID, 10);
                 break;
             case 5:
-                CountDownReset -= (20) * CountDownReset / 100;
+                CountDownReset -= 20 * CountDownReset / 100;
                 CountDown = CountDownReset;
                 break;
             case 6:
@@ -336,7 +336,7 @@ public class Plant : CharObject
             case ATK_Type.Single:
                 // Picks the undead horizontally closest to the plant; when two are equally close,
                 // the later one in the list wins.
-                var nearest = tgs.Aggregate((x, y) => Mathf.Abs((x.GetPos().x - GetPos().x)-0) < Mathf.Abs((y.GetPos().x - GetPos().x)-0) ? x : y);
+                var nearest = tgs.Aggregate((x, y) => Mathf.Abs(x.GetPos().x - GetPos().x) < Mathf.Abs(y.GetPos().x - GetPos().x) ? x : y);
                 if(nearest != null)
                     result.Add(nearest);
                 break;

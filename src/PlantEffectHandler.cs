@@ -77,7 +77,7 @@ public class PlantEffectHandler : BaseEffectHandler
                 {
                     foreach (DisposableEffect fx in normalAttactEffect_Disposable)
                     {
-                        DisposableEffect effectTemp = Instantiate<DisposableEffect>(fx, transform).GetComponent<DisposableEffect>();
+                        DisposableEffect effectTemp = Instantiate(fx, transform);
                         effectTemp.StartEffect(normalAttackEffectDuration, target, dameData);
                         // The effect is moved under the shared holder after it starts, so it
                         // survives when this plant is destroyed.
@@ -89,7 +89,7 @@ public class PlantEffectHandler : BaseEffectHandler
                 }
                 else
                 {
-                    DisposableEffect effectTemp = Instantiate<DisposableEffect>(normalAttactEffect_Disposable[0], transform).GetComponent<DisposableEffect>();
+                    DisposableEffect effectTemp = Instantiate(normalAttactEffect_Disposable[0], transform);
                     effectTemp.StartEffect(normalAttackEffectDuration, target, dameData);
                     effectTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                     effectTemp.transform.position = new Vector3(effectTemp.transform.position.x, effectTemp.transform.position.y, target.transform.position.z - 0.5f);
@@ -97,7 +97,7 @@ public class PlantEffectHandler : BaseEffectHandler
             }
             else if ((int)PlantNormalAttackType.BBQShot == attackID && moveBack != 0)
             {
-                DisposableEffect effectTemp = Instantiate<DisposableEffect>(normalAttactEffect_Disposable[0], transform).GetComponent<DisposableEffect>();
+                DisposableEffect effectTemp = Instantiate(normalAttactEffect_Disposable[0], transform);
                 effectTemp.StartEffect(normalAttackEffectDuration, target, dameData, true, () =>
                 {
                     // Checks that an Undead existed when the attack began, not at the moment the
@@ -115,7 +115,7 @@ public class PlantEffectHandler : BaseEffectHandler
             }
             else
             {
-                DisposableEffect effectTemp = Instantiate<DisposableEffect>(normalAttactEffect_Disposable[0], transform).GetComponent<DisposableEffect>();
+                DisposableEffect effectTemp = Instantiate(normalAttactEffect_Disposable[0], transform);
                 effectTemp.StartEffect(normalAttackEffectDuration, target, dameData);
                 effectTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                 // Unlike the other branches, this one pins z to -1 instead of placing it relative
@@ -154,7 +154,7 @@ public class PlantEffectHandler : BaseEffectHandler
             {
                 foreach (Undead undeadTemp in ManualSingletonMono<GamePlayController>.Instance.CurrentActiveUndeads)
                 {
-                    GameObject fxTemp = Instantiate<GameObject>(skillEffect_Disposable, transform);
+                    GameObject fxTemp = Instantiate(skillEffect_Disposable, transform);
                     fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                     fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, undeadTemp.gameObject, dameData);
                     fxTemp.transform.position = new Vector3(fxTemp.transform.position.x, fxTemp.transform.position.y, target.transform.position.z - 0.5f);
@@ -205,7 +205,7 @@ public class PlantEffectHandler : BaseEffectHandler
                         }
                     }
 
-                    GameObject fxTemp = Instantiate<GameObject>(skillEffect_Disposable, ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder);
+                    GameObject fxTemp = Instantiate(skillEffect_Disposable, ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder);
                     fxTemp.SetActive(true);
                     fxTemp.GetComponent<DisposableEffect>().StartEffectWithoutDmgData(1f, closestUndead.gameObject.transform.position, false);
                     // Puts the ring at a fixed world position; its start point is the closest
@@ -257,7 +257,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     foreach (Plant plant in plantsBuffed)
                     {
                         GameObject buffFX = Instantiate(skillEffect_Disposable, plant.transform.position, Quaternion.identity, transform);
-                        buffFX.gameObject.SetActive(true);
+                        buffFX.SetActive(true);
                         buffFX.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                     }
 
@@ -322,7 +322,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     //move mother tree faster
                     if (moveFastMotherTree == 1)
                     {
-                        DisposableEffect fxTemp = Instantiate<DisposableEffect>(skillEffectToMotherTree, transform);
+                        DisposableEffect fxTemp = Instantiate(skillEffectToMotherTree, transform);
                         fxTemp.StartEffect(-1f, ManualSingletonMono<GamePlayController>.Instance.CurrentMotherTree.gameObject);
                         fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
 
@@ -331,7 +331,7 @@ public class PlantEffectHandler : BaseEffectHandler
                     else if (ManualSingletonMono<GamePlayController>.Instance.DicPlants.ContainsKey(fastPlantSlotID) && null != ManualSingletonMono<GamePlayController>.Instance.DicPlants[fastPlantSlotID])
                     {
                         //move plants faster
-                        GameObject fxTemp = Instantiate<GameObject>(skillEffect_Disposable, transform);
+                        GameObject fxTemp = Instantiate(skillEffect_Disposable, transform);
                         fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, ManualSingletonMono<GamePlayController>.Instance.DicPlants[fastPlantSlotID].gameObject);
                         fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                         ManualSingletonMono<GamePlayController>.Instance.SkillAddSpeed(ManualSingletonMono<GamePlayController>.Instance.DicPlants[fastPlantSlotID].GetID, buffAmount, 15f);
@@ -379,7 +379,7 @@ public class PlantEffectHandler : BaseEffectHandler
 
                 UtilFunctions.WaitForSecond(1.0f, gameObject, () =>
                 {
-                    DisposableEffect fxTemp = Instantiate<DisposableEffect>(skillEffectToMotherTree, transform);
+                    DisposableEffect fxTemp = Instantiate(skillEffectToMotherTree, transform);
                     fxTemp.StartEffect(0.0f, ManualSingletonMono<GamePlayController>.Instance.CurrentMotherTree.gameObject);
                     fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                     // Heals the mother tree by 1200 + 30 per level, one second after the buff
@@ -411,7 +411,7 @@ public class PlantEffectHandler : BaseEffectHandler
                 {
                     if (UnDeadType.Air == currentUndead.GetUndeadType())
                     {
-                        GameObject fxTemp = Instantiate<GameObject>(skillEffect_Disposable, transform);
+                        GameObject fxTemp = Instantiate(skillEffect_Disposable, transform);
                         fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, currentUndead.gameObject);
                         fxTemp.transform.parent = currentUndead.transform;
                         currentUndead.ChangeUndeadType(UnDeadType.Ground);
@@ -475,7 +475,7 @@ public class PlantEffectHandler : BaseEffectHandler
 
                 currentPlant.PlayBuffAnimation();
 
-                GameObject cocoon = Instantiate<GameObject>(skillEffect_Disposable, transform);
+                GameObject cocoon = Instantiate(skillEffect_Disposable, transform);
                 cocoon.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                 cocoon.SetActive(true);
                 // Picks a random active undead; the skill waits above while there is none.
@@ -530,7 +530,7 @@ public class PlantEffectHandler : BaseEffectHandler
                         }
                     }
 
-                    GameObject fxTemp = Instantiate<GameObject>(skillEffect_Disposable, transform);
+                    GameObject fxTemp = Instantiate(skillEffect_Disposable, transform);
                     fxTemp.GetComponent<DisposableEffect>().StartEffect(0f, weakestUndead.gameObject);
                     fxTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
 

@@ -79,8 +79,8 @@ public class PlantItem : ItemBase
         GetComponentInParent<ScrollRect>().horizontal = false;
         // Copies the first child into the fourth ancestor so it can move outside the list; shown
         // larger and at 70% opacity.
-        dragItem = Instantiate(gameObject.transform.GetChild(0), this.transform.parent.parent.parent.parent).transform;
-        dragItem.transform.localScale = new Vector3(1.8f,1.8f,1.8f);
+        dragItem = Instantiate(transform.GetChild(0), this.transform.parent.parent.parent.parent);
+        dragItem.localScale = new Vector3(1.8f,1.8f,1.8f);
         dragItem.position = pos;
         var skeleton = dragItem.GetComponent<SkeletonGraphic>();
         var color = skeleton.color;

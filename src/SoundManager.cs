@@ -24,11 +24,9 @@ public class SoundManager : SingletonMono<SoundManager>
         else
         {
             // When music is muted, the track is still started and then paused at once.
-            uint uintPlay = EazySoundManager.PlayMusic(clip, volum,
+            uint audioID = EazySoundManager.PlayMusic(clip, volum,
              true, false, 5, 0.5f);
-            var sourceMusic =
-            EazySoundManager.GetMusicAudio(uintPlay);
-            sourceMusic.Pause();
+            EazySoundManager.GetMusicAudio(audioID).Pause();
         }
     }
 
@@ -42,10 +40,8 @@ public class SoundManager : SingletonMono<SoundManager>
         else
         {
             // A muted sound is created and paused immediately instead of being skipped.
-            uint uintPlay = EazySoundManager.PlaySound(clip, volum);
-            var sourceMusic =
-            EazySoundManager.GetSoundAudio(uintPlay);
-            sourceMusic.Pause();
+            uint audioID = EazySoundManager.PlaySound(clip, volum);
+            EazySoundManager.GetSoundAudio(audioID).Pause();
         }
 
     }

@@ -19,7 +19,7 @@ public class UIRootHelper : MonoBehaviour
 
     private void UpdateHeight()
     {
-        float windowaspect = (float) Screen.width / (float) Screen.height;
+        float windowaspect = (float) Screen.width / Screen.height;
         // Only screens wider than the fitter's ratio shrink the height, keeping width at
         // manualWidth. For example, 640 at aspect 2.0 gives 320.
         if (windowaspect > arf.aspectRatio)

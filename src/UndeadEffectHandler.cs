@@ -39,7 +39,7 @@ public class UndeadEffectHandler : BaseEffectHandler
                 foreach (DisposableEffect effect in normalAttactEffect_Disposable)
                 {
 
-                    var effectTemp = Instantiate(effect, transform).GetComponent<DisposableEffect>();
+                    var effectTemp = Instantiate(effect, transform);
                     effectTemp.StartEffect(normalAttackEffectDuration, target, dameData);
                     // Reparented after StartEffect so the effect outlives this unit; it is first
                     // spawned under this transform to take its position.
@@ -50,7 +50,7 @@ public class UndeadEffectHandler : BaseEffectHandler
             }
             else
             {
-                var effectTemp = Instantiate(normalAttactEffect_Disposable[0], transform).GetComponent<DisposableEffect>();
+                var effectTemp = Instantiate(normalAttactEffect_Disposable[0], transform);
                 effectTemp.StartEffect(normalAttackEffectDuration, target, dameData);
                 effectTemp.transform.parent = ManualSingletonMono<GamePlayController>.Instance.InstantiateObjHolder;
                 effectTemp.transform.position = new Vector3(effectTemp.transform.position.x, effectTemp.transform.position.y, target.transform.position.z - 0.5f);
