@@ -221,7 +221,7 @@ public class CharObject : MonoBehaviour
     protected virtual void Aura() { }
     public virtual void Skill(object targets) { }
     public virtual void RecievedDame(float dame) { }
-    public virtual void RecievedDame(float dame, ATK_Direction dir, bool isTransMor) { }
+    public virtual void RecievedDame(float dame, ATK_Direction dir, bool isTransArmor) { }
     public virtual void ReceiveEffect() { }
     public virtual void ReceiveDebuff(EDebuff undeadDebuff, CharObjectType charGaveDebuff) { }
     public virtual void ApplyBuffs(EBuff inputBuff) { }

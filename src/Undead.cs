@@ -519,12 +519,12 @@ public class Undead : CharObject
         ((UndeadEffectHandler)effectHandler).PlayReceivedHealEffect(heal);
     }
 
-    public override void RecievedDame(float dame, ATK_Direction dir, bool isTransMor)
+    public override void RecievedDame(float dame, ATK_Direction dir, bool isTransArmor)
     {
         var previousHP = CurrentHP;
         // Pierced hits ignore defense. A hit from the direction the undead guards gives back 100
         // HP, which can cancel the hit but never heal.
-        this.CurrentHP -= (dame - (isTransMor ? 0 : this.CurrentDef));
+        this.CurrentHP -= (dame - (isTransArmor ? 0 : this.CurrentDef));
         switch (dir)
         {
             case ATK_Direction.Front:
