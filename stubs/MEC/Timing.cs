@@ -33,7 +33,7 @@ namespace MEC
         private static void Tick()
         {
             MainThread = Thread.CurrentThread;
-            LocalTime += Time.deltaTime;
+            LocalTime = Time.time;
             foreach (var routine in routines.ToArray())
             {
                 if (routine.done || LocalTime + 1e-4f < routine.resumeAt)
