@@ -80,7 +80,7 @@ public class MatchTests : LoggedTest
     }
 
     [Fact]
-    public void Job7_WavesSpawnFightAndTheLastKillOpensTheNextWaveOfStrongerUndead()
+    public void WavesSpawnFightAndTheLastKillOpensTheNextWaveOfStrongerUndead()
     {
         Start(1);
         Play.Run("button GameplayScreen.OnbtnSummonClicked", "wait 8");
@@ -126,7 +126,7 @@ public class MatchTests : LoggedTest
     }
 
     [Fact]
-    public void Job8_SummonDragTapsLongPressTreeSkillAndToken()
+    public void SummonDragTapsLongPressTreeSkillAndToken()
     {
         Start(4);
         var skill = Object.FindObjectsOfType<Image>().First(i => i.name == "btnMotherTreeSkill");
@@ -183,7 +183,7 @@ public class MatchTests : LoggedTest
     }
 
     [Fact]
-    public void Job9_HudFollowsTheMatchPanelsToggleAndBothEndsShowTheResult()
+    public void HudFollowsTheMatchPanelsToggleAndBothEndsShowTheResult()
     {
         Play.Start(SceneName.Home, 1);
         string screen = Play.Run("button MenuScreen.OnbtnPlayClicked 1", "wait 3", "screen");
@@ -286,7 +286,7 @@ public class MatchTests : LoggedTest
     }
 
     [Fact]
-    public void Job10_ThreeLinkedFirePlantsGetTheLinkBuffAndLoseItWhenTheChainBreaks()
+    public void ThreeLinkedFirePlantsGetTheLinkBuffAndLoseItWhenTheChainBreaks()
     {
         Start(3, 0, 1, 2);
         Play.Run("button GameplayScreen.OnbtnSummonClicked", "button GameplayScreen.OnbtnSummonClicked", "button GameplayScreen.OnbtnSummonClicked");
@@ -323,7 +323,7 @@ public class MatchTests : LoggedTest
     }
 
     [Fact]
-    public void Job11_DialogsOpenByNameShowTheirDataAndCallBack()
+    public void DialogsOpenByNameShowTheirDataAndCallBack()
     {
         Play.Start(SceneName.Gameplay);
         var ui = SingletonMonoAwake<UIManager>.Instance;
