@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -180,6 +181,14 @@ public class MatchTests : LoggedTest
         Assert.EndsWith("2", Read("txtMothertreeLv"));
         Assert.True(Gc.CurrentMotherTree.CurrentHP > hp);
         Assert.Equal((energy - 15 - plant.GetUpgradeCost).ToString(), Read("txtEnergy"));
+
+        Play.Run("wait 12");
+        var tree = Gc.CurrentMotherTree.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState;
+        int attacks = 0;
+        tree.Event += (entry, e) => attacks += e.Data.Name == "attack" ? 1 : 0;
+        Gc.SkillAddMotherTreeSpeed(100, 0);
+        Assert.True(Task.Run(() => Play.Run("wait 5")).Wait(TimeSpan.FromSeconds(10)));
+        Assert.NotEqual(0, attacks);
     }
 
     [Fact]

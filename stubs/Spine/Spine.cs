@@ -1,4 +1,4 @@
-// Stands in for the Spine runtime (spine-csharp): animation state with fixed 1 s animations, events and skeleton colour.
+// Stands in for the Spine runtime (spine-csharp): animation state with fixed 1 s animations, at most one cycle a frame, events and skeleton colour.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -90,7 +90,7 @@ namespace Spine
 
         public void Update(float delta)
         {
-            delta *= TimeScale;
+            delta = System.Math.Min(delta * TimeScale, TrackEntry.Duration);
             if (delta <= 0)
                 return;
             foreach (var entry in new List<TrackEntry>(tracks.Values))
